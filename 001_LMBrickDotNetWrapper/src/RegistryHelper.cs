@@ -280,7 +280,7 @@ partial class RegistryHelper
 	internal static string QueryNativeRegistryValue(string subKey, RegistryViewFlags view, string valueName)
 	{
 		int result;
-		int keyHandle = 0;
+		IntPtr keyHandle = IntPtr.Zero;
 		result = 0;
 		string value;
 		try
@@ -302,7 +302,7 @@ partial class RegistryHelper
 		}
 		finally
 		{
-			if (keyHandle != 0)
+			if (keyHandle != IntPtr.Zero)
 			{
 				result = RegistryHelper.AdvapiNative.RegCloseKey(keyHandle);
 			}
@@ -325,7 +325,7 @@ partial class RegistryHelper
 		/// <param name="keyHandle">Receives a handle to the opened key.</param>
 		/// <returns>If the function succeeds, the return value is ERROR_SUCCESS. If the function fails, the return value is a nonzero error code defined in WinError.h</returns>
 		[DllImport("Advapi32.dll", EntryPoint = "RegOpenKeyEx", CharSet = CharSet.Unicode)]
-		internal static extern int RegOpenKeyEx(UIntPtr rootKey, string subKey, uint options, int desiredAccess, out int keyHandle);
+		internal static extern int RegOpenKeyEx(UIntPtr rootKey, string subKey, uint options, int desiredAccess, out IntPtr keyHandle);
 
 		/// <summary>
 		/// Closes a handle to the specified registry key.
@@ -333,7 +333,7 @@ partial class RegistryHelper
 		/// <param name="keyHandle">The key to be closed</param>
 		/// <returns>If the function succeeds, the return value is ERROR_SUCCESS. If the function fails, the return value is a nonzero error code defined in WinError.h.</returns>
 		[DllImport("Advapi32.dll", EntryPoint = "RegCloseKey", CharSet = CharSet.Unicode)]
-		internal static extern int RegCloseKey(int keyHandle);
+		internal static extern int RegCloseKey(IntPtr keyHandle);
 
 		/// <summary>
 		/// Retrieves the data for the specified value name associated with an open registry key.
@@ -346,6 +346,6 @@ partial class RegistryHelper
 		/// <param name="dataSize">The size of the buffer, in bytes. When the function returns, this variable contains the size of the data copied to the buffer.</param>
 		/// <returns>If the function succeeds, the return value is ERROR_SUCCESS. If the function fails, the return value is a nonzero error code defined in WinError.h.</returns>
 		[DllImport("Advapi32.dll", EntryPoint = "RegQueryValueEx", CharSet = CharSet.Unicode)]
-		internal static extern int RegQueryValueEx(int keyHandle, string valueName, int reserved, ref uint valueType, StringBuilder data, ref uint dataSize);
+		internal static extern int RegQueryValueEx(IntPtr keyHandle, string valueName, int reserved, ref uint valueType, StringBuilder data, ref uint dataSize);
 	}
 }

@@ -30,9 +30,9 @@ namespace LMBrickDotNetWrapper
             // returns, in reverse order of allocation.
             using (var fileInfo = new ManagedStructure(filename, Guid.Empty))
             {
-                using (var actionBuffer = new UnmanagedBuffer(Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Guid))), AllocKind.HGlobal))
+                using (var actionBuffer = new UnmanagedBuffer(Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Guid))), AllocKind.ConvertToGlobalHeapUni))
                 {
-                    using (var dataBuffer = new UnmanagedBuffer(Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeRecord))), AllocKind.HGlobal))
+                    using (var dataBuffer = new UnmanagedBuffer(Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeRecord))), AllocKind.ConvertToGlobalHeapUni))
                     {
                         var trustData = new NativeRecord(fileInfo);
                         trustData.mode = HandleMode.All;

@@ -88,8 +88,8 @@ namespace LMBrickDotNetWrapper
                 prodName = productName;
                 versionNum = versionNumber;
                 // The return values of these two reads are not kept.
-                RegistryHelper.GetInstallDirectory(productName, versionNumber);
-                RegistryHelper.ReadLocalMachineUInt(productName, versionNumber);
+                RegistryHelper.ResolveInstallPath(productName, versionNumber);
+                RegistryHelper.ReadRegistryFlag(productName, versionNumber);
 
                 // load the initial language resource DLL
                 LoadLanguageResourceDll(language);
@@ -226,15 +226,15 @@ namespace LMBrickDotNetWrapper
             // query builds another string, and an ordinal mismatch with the buffer turns success
             // into BrickInvalidLanguageResourceDll.
             uint returnValue = BrickSuccess;
-            // The language argument for the native call comes from GetBuildNumber, not from
+            // The language argument for the native call comes from GetHostUint, not from
             // currentLanguageId.
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReminderSettingsErrorCode;
             // Set before the call so job is 0 if the entry point is missing or the call fails
             // early.
             job = 0;
-            ConfigStore.InvokeQueryOne(
+            ConfigStore.CallHostWithOutput(
                 reminderSettings,
                 currentLanguage,
                 out inLine_ReminderSettingsErrorCode);
@@ -256,7 +256,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode;
-                ConfigStore.InvokeQueryTwo(
+                ConfigStore.CallHostWithThreeInputs(
                     currentLanguage,
                     job,
                     returnValue,
@@ -279,11 +279,11 @@ namespace LMBrickDotNetWrapper
         public uint LMFreeJob(uint job)
         {
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
             // The pre-call query takes the job being freed. Its result becomes the buffer content.
-            ConfigStore.InvokeQueryThree(job, currentLanguage, out inLine_ReturnValueErrorCode);
+            ConfigStore.CallHostWithOutputAlt(job, currentLanguage, out inLine_ReturnValueErrorCode);
             StringBuilder Languageinstance28 = new StringBuilder(inLine_ReturnValueErrorCode);
 
             try
@@ -298,7 +298,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode0;
-                ConfigStore.InvokeQueryFour(
+                ConfigStore.CallHostWithOutputB(
                     currentLanguage,
                     returnValue,
                     out inLine_ReturnValueErrorCode0);
@@ -334,12 +334,12 @@ namespace LMBrickDotNetWrapper
         public uint LMCheckoutFeature(uint job, string featureName, string featureVersion, int count, int grouping)
         {
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_GroupingErrorCode;
             // Every checkout argument feeds the pre-call query. Changing any of them changes the
             // string the buffer starts with.
-            ConfigStore.InvokeQuerySeven(job, featureName, featureVersion,
+            ConfigStore.CallHostWithSevenArgs(job, featureName, featureVersion,
                                          count, grouping, currentLanguage,
                                          out inLine_GroupingErrorCode);
             StringBuilder Languageinstance34 = new StringBuilder(inLine_GroupingErrorCode);
@@ -358,7 +358,7 @@ namespace LMBrickDotNetWrapper
                 string inLine_ReturnValueErrorCode;
                 // The post-call query takes only the language and the result, not the feature
                 // details.
-                ConfigStore.InvokeQueryFive(currentLanguage, returnValue,
+                ConfigStore.CallHostWithOutputC(currentLanguage, returnValue,
                                             out inLine_ReturnValueErrorCode);
                 if (string.Compare(inLine_ReturnValueErrorCode, Languageinstance34.ToString(), StringComparison.Ordinal)
                     != 0)
@@ -380,10 +380,10 @@ namespace LMBrickDotNetWrapper
             // totalObtainedCount is filled by the native call and then fed into the post-call
             // query.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_TotalObtainedCountErrorCode;
-            ConfigStore.InvokeQuerySix(job, featureName, featureVersion,
+            ConfigStore.CallHostWithSixArgs(job, featureName, featureVersion,
                                        count, currentLanguage,
                                        out inLine_TotalObtainedCountErrorCode);
             StringBuilder Languageinstance37 = new StringBuilder(inLine_TotalObtainedCountErrorCode);
@@ -403,7 +403,7 @@ namespace LMBrickDotNetWrapper
                 string inLine_ReturnValueErrorCode;
                 // Because the obtained count is part of the expected string, the check ties the
                 // result to the count the native call reported.
-                ConfigStore.InvokeQueryEight(
+                ConfigStore.CallHostWithFourInputsAlt(
                     currentLanguage, totalObtainedCount, returnValue,
                     out inLine_ReturnValueErrorCode);
                 if (string.Compare(inLine_ReturnValueErrorCode, Languageinstance37.ToString(), StringComparison.Ordinal)
@@ -425,10 +425,10 @@ namespace LMBrickDotNetWrapper
         {
             // Same check pattern as LMInitJob, keyed on the job and feature name.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
-            ConfigStore.InvokeQueryNine(job, featureName, currentLanguage, out inLine_ReturnValueErrorCode);
+            ConfigStore.CallHostWithFourArgs(job, featureName, currentLanguage, out inLine_ReturnValueErrorCode);
             StringBuilder Languageinstance28 = new StringBuilder(inLine_ReturnValueErrorCode);
 
             try
@@ -443,7 +443,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode0;
-                ConfigStore.InvokeQueryTen(currentLanguage,
+                ConfigStore.CallHostPairD(currentLanguage,
                                            returnValue,
                                            out inLine_ReturnValueErrorCode0);
                 if (
@@ -467,10 +467,10 @@ namespace LMBrickDotNetWrapper
             // featureInfo is filled by the native call before the check runs. A later mismatch
             // changes only the return code, not the struct.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
-            ConfigStore.InvokeQueryEleven(
+            ConfigStore.CallHostFourArgsAlt(
                 job, featureName,
                 currentLanguage,
                 out inLine_ReturnValueErrorCode);
@@ -488,7 +488,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode0;
-                ConfigStore.InvokeQueryTwelve(currentLanguage,
+                ConfigStore.CallHostPairE(currentLanguage,
                                               returnValue,
                                               out inLine_ReturnValueErrorCode0);
                 if (string.Compare(inLine_ReturnValueErrorCode0, Languageinstance28.ToString(), StringComparison.Ordinal) !=
@@ -509,10 +509,10 @@ namespace LMBrickDotNetWrapper
             // The result code is the availability answer. BrickSuccess means available, unless the
             // string check then replaces it.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
-            ConfigStore.InvokeQueryThirteen(job, featureName, featureVersion,
+            ConfigStore.CallHostFiveArgs(job, featureName, featureVersion,
                                             currentLanguage, out inLine_ReturnValueErrorCode);
             StringBuilder Languageinstance32 = new StringBuilder(inLine_ReturnValueErrorCode);
 
@@ -528,7 +528,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode0;
-                ConfigStore.InvokeQueryFourteen(currentLanguage,
+                ConfigStore.CallHostPairF(currentLanguage,
                                                 returnValue,
                                                 out inLine_ReturnValueErrorCode0);
                 if (string.Compare(inLine_ReturnValueErrorCode0, Languageinstance32.ToString(), StringComparison.Ordinal) !=
@@ -550,10 +550,10 @@ namespace LMBrickDotNetWrapper
             // The array is handed to the native call as is, and the ref on featureInfoList is not
             // forwarded. listLength is passed by ref.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
-            ConfigStore.InvokeQueryFifteen(
+            ConfigStore.CallHostPairG(
                 job,
                 currentLanguage,
                 out inLine_ReturnValueErrorCode);
@@ -571,7 +571,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode0;
-                ConfigStore.InvokeQuerySixteen(currentLanguage,
+                ConfigStore.CallHostPairH(currentLanguage,
                                                returnValue,
                                                out inLine_ReturnValueErrorCode0);
                 if (string.Compare(inLine_ReturnValueErrorCode0, Languageinstance27.ToString(), StringComparison.Ordinal) !=
@@ -595,10 +595,10 @@ namespace LMBrickDotNetWrapper
         {
             // attributeValue is passed to both the pre-call query and the native call unchanged.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
-            ConfigStore.InvokeQuerySeventeen(
+            ConfigStore.CallHostWithBytes(
                 job,
                 attribute,
                 attributeValue,
@@ -620,7 +620,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode0;
-                ConfigStore.InvokeQueryEighteen(currentLanguage,
+                ConfigStore.CallHostPairI(currentLanguage,
                                                 returnValue,
                                                 out inLine_ReturnValueErrorCode0);
                 if (string.Compare(inLine_ReturnValueErrorCode0, Languageinstance28.ToString(), StringComparison.Ordinal) !=
@@ -640,10 +640,10 @@ namespace LMBrickDotNetWrapper
             // Reads a single 32-bit attribute through an unmanaged buffer instead of a ref
             // parameter.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
-            ConfigStore.InvokeQueryNineteen(
+            ConfigStore.CallHostWithIntArg(
                 job, attribute,
                 currentLanguage,
                 out inLine_ReturnValueErrorCode);
@@ -666,7 +666,7 @@ namespace LMBrickDotNetWrapper
                 // caller's value.
                 attributeValue = Marshal.ReadInt32(refVariableAttributeValue);
                 string inLine_ReturnValueErrorCode_0_1;
-                ConfigStore.InvokeQueryTwenty(currentLanguage, returnValue, out inLine_ReturnValueErrorCode_0_1);
+                ConfigStore.CallHostPairJ(currentLanguage, returnValue, out inLine_ReturnValueErrorCode_0_1);
                 if (string.Compare(inLine_ReturnValueErrorCode_0_1, Languageinstance29.ToString(), StringComparison.Ordinal)
                     != 0)
                 {
@@ -734,10 +734,10 @@ namespace LMBrickDotNetWrapper
             // isVM and hypervisorType are written by the native call. isVM also goes into the
             // post-call query.
             uint returnValue = BrickSuccess;
-            uint currentLanguage = RegistryHelper.GetBuildNumber();
+            uint currentLanguage = RegistryHelper.GetHostUint();
 
             string inLine_ReturnValueErrorCode;
-            ConfigStore.InvokeQueryTwentyOne(job, currentLanguage, out inLine_ReturnValueErrorCode);
+            ConfigStore.CallHostPairK(job, currentLanguage, out inLine_ReturnValueErrorCode);
             StringBuilder Languageinstance27 = new StringBuilder(inLine_ReturnValueErrorCode);
 
             try
@@ -752,7 +752,7 @@ namespace LMBrickDotNetWrapper
             if (returnValue == BrickSuccess)
             {
                 string inLine_ReturnValueErrorCode0;
-                ConfigStore.InvokeQueryTwentyTwo(currentLanguage, isVM,
+                ConfigStore.CallHostWithBoolArg(currentLanguage, isVM,
                                                  returnValue,
                                                  out inLine_ReturnValueErrorCode0);
                 if (string.Compare(inLine_ReturnValueErrorCode0, Languageinstance27.ToString(), StringComparison.Ordinal) !=
@@ -775,7 +775,7 @@ namespace LMBrickDotNetWrapper
                                            LMLicenseManagerExitHandler licenseManagerExitHandler)
         {
             // The language passed here is currentLanguageId, the loaded resource DLL's language,
-            // unlike the job wrappers, which use GetBuildNumber.
+            // unlike the job wrappers, which use GetHostUint.
             uint returnValue = BrickSuccess;
 
             try
@@ -811,17 +811,17 @@ namespace LMBrickDotNetWrapper
             {
                 // Read from the 32-bit registry view, so on 64-bit Windows the value comes from
                 // the WOW64 node.
-                returnValue = RegistryHelper.TryGetRegistryString(fullFilePath,
+                returnValue = RegistryHelper.TryReadRegistryString(fullFilePath,
                                                                   "SELICPRODSINSTALLDIR",
                                                                   out LMProductsFilePath,
-                                                                  RegistryHelper.RegistryViewFlags.Wow64_32Key);
+                                                                  RegistryHelper.RegistryViewFlags.KEY_WOW64_32KEY);
             }
             else if (searchPathType == EnumSearchPathType.DonglePaths)
             {
-                returnValue = RegistryHelper.TryGetRegistryString(fullFilePath,
+                returnValue = RegistryHelper.TryReadRegistryString(fullFilePath,
                                                                   "SELDONGLEPRODSINSTALLDIR",
                                                                   out LMProductsFilePath,
-                                                                  RegistryHelper.RegistryViewFlags.Wow64_32Key);
+                                                                  RegistryHelper.RegistryViewFlags.KEY_WOW64_32KEY);
             }
             else
             {
@@ -878,9 +878,9 @@ namespace LMBrickDotNetWrapper
         [SuppressMessage("Microsoft.Design", "CA1021:AvoidOutParameters")]
         public bool LMGetCustomerEmailFromRegistry(out string customerEmail)
         {
-            // Always returns true, whatever ReadUserSetting returns.
+            // Always returns true, whatever ReadCurrentUserValue returns.
             bool returnValue = true;
-            customerEmail = ConfigStore.ReadUserSetting();
+            customerEmail = ConfigStore.ReadCurrentUserValue();
             return returnValue;
         }
 
@@ -893,8 +893,8 @@ namespace LMBrickDotNetWrapper
 
             if (!String.IsNullOrEmpty(customerEmail))
             {
-                // The result of HasUserSetting with the e-mail becomes the return value.
-                returnValue = ConfigStore.HasUserSetting(customerEmail);
+                // The result of WriteCurrentUserValue with the e-mail becomes the return value.
+                returnValue = ConfigStore.WriteCurrentUserValue(customerEmail);
             }
             else
             {
@@ -913,7 +913,7 @@ namespace LMBrickDotNetWrapper
             // Path layout is <assembly directory>\<two-letter
             // language>\LANDETROLanguageResources.dll.
             bool returnValue = false;
-            string productLanguagePath = RegistryHelper.GetAssemblyDirectory(prodName,
+            string productLanguagePath = RegistryHelper.ResolveExecutablePath(prodName,
                                                                           versionNum);
             string langName = RegistryHelper.GetTwoLetterLanguage(languageId);
             string languageDllPath = Path.Combine(Path.Combine(productLanguagePath, langName),
