@@ -1,4 +1,3 @@
-using SE.CS.SyslogClient;
 
 namespace SecurityServices
 {

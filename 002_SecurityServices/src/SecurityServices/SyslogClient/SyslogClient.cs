@@ -1,5 +1,3 @@
-using Com.RenbeZa.KM.SyslogClient.MessageSender;
-using Com.RenbeZa.KM.SyslogClient.Messages;
 using log4net;
 using Log4NetHelper;
 using System;
