@@ -1,12 +1,10 @@
 using System;
 using System.Text;
-using SE.CS.SyslogClient;
 using SE.CS.PKI.Common;
 using System.Net.Sockets;
 using System.Security.AccessControl;
 using System.Net.NetworkInformation;
 using System.Collections.Generic;
-using Cae.Data.Mapping.Extensions;
 using Log4NetHelper;
 
 using System.Security.Cryptography;

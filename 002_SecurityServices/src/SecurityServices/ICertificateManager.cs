@@ -2,7 +2,6 @@ using System.Security.Cryptography.X509Certificates;
 using SE.CS.PKI.Common;
 using log4net;
 using System.Runtime.InteropServices;
-using OpenSSL.X509;
 
 namespace SecurityServices
 {

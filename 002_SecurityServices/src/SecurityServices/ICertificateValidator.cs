@@ -1,5 +1,4 @@
 using SE.CS.PKI.Common;
-using SE.CS.PKI.OpenSsl;
 using System.Runtime.InteropServices;
 using log4net;
 
