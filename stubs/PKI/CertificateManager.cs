@@ -74,9 +74,7 @@ namespace SE.CS.PKI.Services
             List<X509Extension> extensions = new List<X509Extension> { parameters.BasicConstraints, parameters.KeyUsage, parameters.EnhancedKeyUsageExtension };
             if (parameters.AddSubjectKeyIdentifierExtension)
                 extensions.Add(new X509Extension("2.5.29.14", X509ExtensionUtilities.CreateSubjectKeyIdentifier(keys.Public).GetEncoded(), false));
-            X509Extension subjectAltNames = parameters.SubjectAltNames.Build();
-            if (subjectAltNames.RawData.Length > 2)
-                extensions.Add(subjectAltNames);
+            extensions.Add(parameters.SubjectAltNames.Build());
             if (parameters.CertificateExtensions != null)
                 extensions.AddRange(parameters.CertificateExtensions);
             foreach (X509Extension extension in extensions)

@@ -4,8 +4,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using X509Extension = System.Security.Cryptography.X509Certificates.X509Extension;
 
 namespace SE.CS.PKI.Common
 {
@@ -70,8 +74,31 @@ namespace SE.CS.PKI.Common
         public X509KeyUsageExtension KeyUsage { get; set; }
         public X509EnhancedKeyUsageExtension EnhancedKeyUsageExtension { get; set; }
         public bool AddSubjectKeyIdentifierExtension { get; set; }
-        public SubjectAlternativeNameBuilder SubjectAltNames { get; } = new SubjectAlternativeNameBuilder();
+        public SubjectAlternativeNames SubjectAltNames { get; } = new SubjectAlternativeNames();
         public List<X509Extension> CertificateExtensions { get; set; }
+    }
+
+    /// <summary>The names of a subject alternative name extension (2.5.29.17).</summary>
+    public class SubjectAlternativeNames
+    {
+        private readonly List<GeneralName> m_Names = new List<GeneralName>();
+
+        public void AddDnsName(string dnsName) { m_Names.Add(new GeneralName(GeneralName.DnsName, dnsName)); }
+        public void AddEmailAddress(string emailAddress) { m_Names.Add(new GeneralName(GeneralName.Rfc822Name, emailAddress)); }
+        public void AddIpAddress(IPAddress ipAddress) { m_Names.Add(new GeneralName(GeneralName.IPAddress, new DerOctetString(ipAddress.GetAddressBytes()))); }
+        public void AddUri(Uri uri) { m_Names.Add(new GeneralName(GeneralName.UniformResourceIdentifier, uri.AbsoluteUri)); }
+
+        /// <summary>A Microsoft user principal name (1.3.6.1.4.1.311.20.2.3) as an other name.</summary>
+        public void AddUserPrincipalName(string upn)
+        {
+            m_Names.Add(new GeneralName(GeneralName.OtherName, new DerSequence(new DerObjectIdentifier("1.3.6.1.4.1.311.20.2.3"), new DerTaggedObject(true, 0, new DerUtf8String(upn)))));
+        }
+
+        /// <summary>The extension, or null when no name was added.</summary>
+        internal X509Extension Build()
+        {
+            return m_Names.Count == 0 ? null : new X509Extension(Constants.SubjectAlternativeNames, new GeneralNames(m_Names.ToArray()).GetEncoded(), false);
+        }
     }
 
     public interface IX509Crl

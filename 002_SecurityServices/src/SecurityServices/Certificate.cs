@@ -51,16 +51,12 @@ namespace SecurityServices
             LogHelper.Debug(m_Logger, "Certificate->End ctor");
         }
         /// <summary>
-        /// The finalizer disposes the wrapped certificate even when the caller supplied it through
-        /// the constructor, AttachCertificate or X509CertObj. A caller that keeps its own reference
-        /// may find the certificate disposed after this wrapper is collected.
+        /// The finalizer leaves the wrapped certificate alone: other wrappers and callers may share
+        /// it (the constructor, AttachCertificate and X509CertObj take it as it is).
         /// </summary>
         ~Certificate()
         {
             LogHelper.Debug(m_Logger, "Certificate->Begin destr");
-
-            if (null != m_X509Cert2)
-                 m_X509Cert2.Dispose();
 
             LogHelper.Debug(m_Logger, "Certificate->End destr");
 

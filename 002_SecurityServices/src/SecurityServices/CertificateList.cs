@@ -101,14 +101,12 @@ namespace SecurityServices
 
             try
             {
-                // A null certObj passes this cast, then fails at GetSubjectCommonName only when
-                // nothing was removed, which surfaces as ExceptionThrown.
+                // A null certObj passes this cast, then fails on its first use, which surfaces as
+                // ExceptionThrown.
                 Certificate certTemp = (Certificate)certObj;                
 
-                // List.Remove uses Certificate's equality. Since AddCertificate stores a new
-                // wrapper, passing the same object given to AddCertificate only matches if
-                // Certificate overrides Equals.
-                retVal = m_CertList.Remove(certTemp);
+                // AddCertificate stores a new wrapper, so the entry is found by thumbprint.
+                retVal = m_CertList.Remove(m_CertList.Find(x => x.X509CertObj.Thumbprint == certTemp.X509CertObj.Thumbprint));
 
                 if (!retVal)
                     throw new CertMngtException(CertMngtErrorType.ItemRemoveError, "Failed to remove or certificate by CN = " + certTemp.GetSubjectCommonName() + " not found in the list");

@@ -508,10 +508,9 @@ namespace SecurityServices
                 if (btRawData == null || btRawData.Length == 0)
                     throw new CertMngtException(CertMngtErrorType.EmptyOrNull, "Raw data buffer is empty or NULL");
 
-                // The data is imported into an empty X509Certificate2, and the result also becomes
+                // The certificate is constructed from the data, and the result also becomes
                 // this instance's current certificate in m_Cert.
-                m_Cert = new Certificate(new X509Certificate2());
-                m_Cert.X509CertObj.Import(btRawData);
+                m_Cert = new Certificate(new X509Certificate2(btRawData));
 
                 pCert = m_Cert;
                 m_enError = CertMngtErrorType.NoError;
@@ -1608,10 +1607,9 @@ namespace SecurityServices
                 if (String.IsNullOrEmpty(strFilePath))
                     throw new CertMngtException(CertMngtErrorType.EmptyOrNull, "The file path is empty or NULL");
 
-                // Only .cer and .der pass this check, whatever the content type. A .pfx path is
-                // rejected even when Pkcs12 export is requested. The extension is compared in
-                // lowercase, so ".CER" is accepted.
-                if (Path.GetExtension(strFilePath.ToLower()) != ".cer" && Path.GetExtension(strFilePath.ToLower()) != ".der")
+                // Only .cer, .der and .pfx pass this check, whatever the content type. The
+                // extension is compared in lowercase, so ".CER" is accepted.
+                if (Path.GetExtension(strFilePath.ToLower()) != ".cer" && Path.GetExtension(strFilePath.ToLower()) != ".der" && Path.GetExtension(strFilePath.ToLower()) != ".pfx")
                 {
                     throw new CertMngtException(CertMngtErrorType.FileExtensionError, "Incorrect saving file extension");
                 }
@@ -1672,10 +1670,9 @@ namespace SecurityServices
             ICertificate pCert = null;
             try
             {
-                // The path is not checked beforehand, so an empty or missing file makes Import
-                // throw. The exception is recorded as ExceptionThrown and rethrown.
-                m_Cert = new Certificate(new X509Certificate2());
-                m_Cert.X509CertObj.Import(strFilePath);
+                // The path is not checked beforehand, so an empty or missing file makes the
+                // constructor throw. The exception is recorded as ExceptionThrown and rethrown.
+                m_Cert = new Certificate(new X509Certificate2(strFilePath));
                                 
                 pCert = m_Cert;
                 m_enError = CertMngtErrorType.NoError;
@@ -1707,8 +1704,7 @@ namespace SecurityServices
             {
                 // The imported certificate becomes m_Cert before the key is bound, and m_Cert
                 // keeps it even if no matching CSR certificate is found.
-                m_Cert = new Certificate(new X509Certificate2());
-                m_Cert.X509CertObj.Import(strFilePath);
+                m_Cert = new Certificate(new X509Certificate2(strFilePath));
                 byte[] pubKeyBuf = m_Cert.X509CertObj.PublicKey.EncodedKeyValue.RawData;
 
                 // The search runs in CurrentUser->My, unlike the rest of this class, which works

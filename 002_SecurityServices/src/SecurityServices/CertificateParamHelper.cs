@@ -321,6 +321,7 @@ namespace SecurityServices
                             x509Cert2.Subject,
                             X500DistinguishedNameFlags.ForceUTF8Encoding);
 
+                if (strCryptoProvider == "") strCryptoProvider = CertMngtConfig.GetInstance.CryptoProvider;
                 if (string.IsNullOrEmpty(strCryptoProvider)) throw new Exception("Crypto provider name is empty or = NULL");
 
                 //
@@ -472,6 +473,7 @@ namespace SecurityServices
                         strSubjectPrincipalName,
                             X500DistinguishedNameFlags.ForceUTF8Encoding);
 
+                if (strCryptoProvider == "") strCryptoProvider = CertMngtConfig.GetInstance.CryptoProvider;
                 if (string.IsNullOrEmpty(strCryptoProvider)) throw new Exception("Crypto provider name is empty or = NULL");
 
                 //
@@ -552,6 +554,7 @@ namespace SecurityServices
                             x509Cert2.Subject,
                             X500DistinguishedNameFlags.ForceUTF8Encoding);
 
+                if (strCryptoProvider == "") strCryptoProvider = CertMngtConfig.GetInstance.CryptoProvider;
                 if (string.IsNullOrEmpty(strCryptoProvider)) throw new Exception("Crypto provider name is empty or = NULL");
 
                 //
