@@ -60,7 +60,12 @@ namespace SE.CS.PKI.Services
         {
             RsaKeyPairGenerator keyGenerator = new RsaKeyPairGenerator();
             keyGenerator.Init(new KeyGenerationParameters(new SecureRandom(), parameters.AlgorithmParameter.KeySize));
-            AsymmetricCipherKeyPair keys = keyGenerator.GenerateKeyPair();
+            AsymmetricCipherKeyPair keys;
+            // Mono's PKCS#12 export loses a private key whose private exponent is a byte or more
+            // shorter than the modulus, so such keys are drawn again.
+            do
+                keys = keyGenerator.GenerateKeyPair();
+            while (((RsaPrivateCrtKeyParameters)keys.Private).Exponent.BitLength <= parameters.AlgorithmParameter.KeySize - 8);
 
             X509Name name = X509Name.GetInstance(parameters.SubjectName.RawData);
             X509V3CertificateGenerator generator = new X509V3CertificateGenerator();

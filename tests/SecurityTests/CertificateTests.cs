@@ -295,7 +295,8 @@ namespace SecurityTests
             Assert.False(imported.HasPrivateKey());
             Assert.True(Mngt.SaveCertificate(cert, pfx, X509_ContentType.Pkcs12, "secret"));
             X509Certificate2 fromPfx = new X509Certificate2(pfx, "secret");
-            Assert.True(fromPfx.HasPrivateKey && fromPfx.Thumbprint == cert.GetThumbprint());
+            Assert.True(fromPfx.HasPrivateKey, "key");
+            Assert.Equal(cert.GetThumbprint(), fromPfx.Thumbprint);
             Assert.False(Mngt.SaveCertificate(cert, Path.Combine(Dir, "c.txt")));
             Assert.Equal(CertMngtErrorType.FileExtensionError, Mngt.GetLastError());
 
