@@ -51,8 +51,9 @@ namespace SE.CS.PKI.Services
 
         internal X509Certificate2Collection GetCertificates()
         {
+            // A copy: Mono's X509Store empties its Certificates collection when it is closed.
             Store.Open(OpenFlags.ReadOnly);
-            try { return Store.Certificates; }
+            try { return new X509Certificate2Collection(Store.Certificates); }
             finally { Store.Close(); }
         }
     }

@@ -79,11 +79,15 @@ namespace SecurityTests
             if (crlUrl != null)
                 gen.AddExtension(X509Extensions.CrlDistributionPoints, false, new CrlDistPoint(new[] { new DistributionPoint(
                     new DistributionPointName(new GeneralNames(new GeneralName(GeneralName.UniformResourceIdentifier, crlUrl))), null, null) }));
-            AsymmetricKeyParameter caKey = DotNetUtilities.GetRsaKeyPair(ca.X509CertObj.GetRSAPrivateKey()).Private;
-            X509Certificate2 cert = new X509Certificate2(gen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", caKey)).GetEncoded());
+            X509Certificate2 cert = new X509Certificate2(gen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", PrivateKey(ca))).GetEncoded());
             if (privateKey != null)
                 cert = cert.CopyWithPrivateKey(DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)privateKey));
             return Track(new Certificate(cert));
+        }
+
+        protected static AsymmetricKeyParameter PrivateKey(Certificate cert)
+        {
+            return DotNetUtilities.GetRsaKeyPair(cert.X509CertObj.GetRSAPrivateKey()).Private;
         }
 
         /// <summary>An intermediate CA under ca, with its own key, named by the tag.</summary>
@@ -109,7 +113,7 @@ namespace SecurityTests
             return CertificateMngt.FindCertCollection(X509FindType.FindByThumbprint, cert.GetThumbprint(), false, location, name).Count > 0;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             foreach (StoreLocation location in new[] { StoreLocation.LocalMachine, StoreLocation.CurrentUser })
                 foreach (StoreName name in new[] { StoreName.My, StoreName.TrustedPeople, StoreName.Root, StoreName.CertificateAuthority })

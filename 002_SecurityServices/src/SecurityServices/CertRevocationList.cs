@@ -107,11 +107,7 @@ namespace SecurityServices
         ~CertRevocationList()
         {
             Log4NetHelper.LogHelper.Debug(m_Logger, "CertRevocationList->Begin destr");
-            // The finalizer resets the linked certificate. Anyone who kept the object from
-            // GetLinkedCert may find it cleared once this instance is collected.
-            if (m_X509Cert2 != null)
-                m_X509Cert2.Reset();
-            
+            // The finalizer leaves the linked certificate alone: it is the caller's certificate.
             Log4NetHelper.LogHelper.Debug(m_Logger, "CertRevocationList->End destr");
         }
 

@@ -274,9 +274,9 @@ namespace SecurityServices
                 if (m_CertSignReq == null)
                     throw new CertMngtException(CertMngtErrorType.CreationError, "The Certificate Signing Request creation error");
 
-                // m_Cert wraps the certificate passed in. The newly created one is what gets added
-                // to the store below.
-                m_Cert = new Certificate(x509Cert2);
+                // m_Cert wraps the newly created certificate, which is also what gets added to the
+                // store below.
+                m_Cert = new Certificate(pX509Cert2);
 
                 //Store the certificate in MY Store
                 X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);

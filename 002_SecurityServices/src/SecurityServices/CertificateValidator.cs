@@ -520,7 +520,7 @@ namespace SecurityServices
         {
             Log4NetHelper.LogHelper.Debug(m_Logger, "CertificateValidator->Begin IsCASignedAcceptable");
 
-            bool bReturn = false;
+            bool bReturn = true;
             bool bOtherErrFlag = false;
 
             // Look into return results
@@ -574,7 +574,6 @@ namespace SecurityServices
             {
                 bool bRes = ((uint)m_ValidPolicyList[ValidationPolicy.EnforceStatusCheck] == 0);
                 if (bRes) {
-                    bReturn = false;
                     ValidationWarning vWarn;
                     vWarn.m_ValidStatus = errList[index].m_ValidStatus;
                     vWarn.m_Policy = ValidationPolicy.EnforceStatusCheck;
@@ -1246,7 +1245,7 @@ namespace SecurityServices
 
             SubjectAltNameList altList = m_CurrCert.GetSubjectAlternativeNames() as SubjectAltNameList;
             bool bAddrMismatch = false;
-            if (altList.GetSANnamesList.Count > 0)
+            if (altList != null && altList.GetSANnamesList.Count > 0)
             {
                 // Try to check server address
                 bReturn = IsInSANList(strSrvAddr, altList.GetSANnamesList);
