@@ -164,8 +164,10 @@ namespace SE.CS.PKI.Services
             RSACryptoServiceProvider key = null;
             foreach (CspProviderFlags flags in new[] { CspProviderFlags.UseMachineKeyStore, CspProviderFlags.NoFlags })
             {
-                key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = container, Flags = flags }) { PersistKeyInCsp = true };
+                key = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = container, Flags = flags });
                 key.ImportParameters(parameters);
+                // Set after the import: Mono saves the key that the provider holds at this moment.
+                key.PersistKeyInCsp = true;
             }
             return key;
         }

@@ -272,7 +272,8 @@ namespace SecurityTests
 
             Certificate root = SelfSigned("EnrolRoot");
             ICertificate bound = Bind(IssueFromRequest(root, enrol.GetCSRequestBuffer(), null));
-            Assert.True(bound.HasPrivateKey());
+            X509Certificate2 boundX509 = ((Certificate)bound).X509CertObj;
+            Assert.Equal(((RSA)boundX509.PublicKey.Key).ExportParameters(false).Modulus, boundX509.GetRSAPrivateKey().ExportParameters(false).Modulus);
             Assert.Equal(Tag + "Csr", bound.GetSubjectCommonName());
             Assert.False(InStore(requester, StoreName.My, StoreLocation.CurrentUser));
             Assert.Null(Bind(root));
