@@ -1,13 +1,10 @@
 using System;
 using System.IO.Compression;
 using System.Runtime.InteropServices;
-using Cae.Data.Mapping;
 using log4net;
 using Microsoft.Win32.SafeHandles;
-using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using Cae.Data.Model;
-using Cae.Data.Reporting.Interface.Controlled;
 using System.Security;
 using System.Xml.Serialization;
 using System.Security.Permissions;

@@ -5,15 +5,12 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Runtime.Remoting.Messaging;
 using System.Runtime.InteropServices;
 using UnitySecurityServer;
 
 using SecurityServices.Tools;
 using Cae.Data.Model;
-using Cae.Data.Mapping.Extensions;
 using Cae.Security;
-using System.Runtime.Remoting.Activation;
 using System.Security.Cryptography.X509Certificates;
 using SE.CS.PKI.Certificates;
 using log4net;
@@ -172,6 +169,7 @@ namespace SecurityServices.CsConfigMgr
 
             LogHelper.Debug(m_Logger,"Begin ..... ReadCSConfig .....");
             INTEROP_RETURN_VALUES result = INTEROP_RETURN_VALUES.S_FALSE;
+            m_lDTMErrorList.Clear();
             #endregion // #region init (return): INTEROP_RETURN_VALUES { S_FALSE }
             try
             {
@@ -249,9 +247,8 @@ namespace SecurityServices.CsConfigMgr
 
                                 #region Check if DTM Rights in file were correctly set in the file
                                 // The DTM check runs only once the model list has been pruned, and
-                                // it appends a message for each bad role to m_lDTMErrorList. That
-                                // list is never cleared here, so messages from earlier calls on
-                                // the same instance remain.
+                                // it appends a message for each bad role to m_lDTMErrorList, which
+                                // holds the messages of this read only.
                                 if (false == IsDTMRightCorrect())
                                 {
                                     isContentValid = false;
@@ -325,7 +322,7 @@ namespace SecurityServices.CsConfigMgr
                     result = m_SecurityServer.DeleteAllEntranceInDatabase();
 
                     // Debug: Get database content before add new data.
-                    LogHelper.Debug(m_Logger, tool.ShowInformationFromDatabase("logDatabases_2.xml", 0));
+                    LogHelper.Debug(m_Logger, tool.ShowInformationFromDatabase("logDatabases_2.xml", IntPtr.Zero));
 
                     // #2 Add from cs-config file to database.
                     if (INTEROP_RETURN_VALUES.S_OK == result)
@@ -343,7 +340,7 @@ namespace SecurityServices.CsConfigMgr
                     }
 
                     // Debug: Get database content after add data.
-                    LogHelper.Debug(m_Logger, tool.ShowInformationFromDatabase("logDatabases_3.xml", 0));
+                    LogHelper.Debug(m_Logger, tool.ShowInformationFromDatabase("logDatabases_3.xml", IntPtr.Zero));
                 }
             }
             catch (Exception ex)
@@ -562,7 +559,7 @@ namespace SecurityServices.CsConfigMgr
                                 }
 
                             }
-                            Marshal.ReleaseComObject(securityProduct);
+                            ComRelease.Release(securityProduct);
                         }
 
                         // The first model that fails stops the loop. The result then skips users,

@@ -64,9 +64,9 @@ namespace SecurityServices.CsConfigMgr
                     List<Tuple<int, String>> oUserList = new List<Tuple<int, string>>();
                     foreach (UnitySecurityServer.ISecurityUser user in pUsers)
                     {
-                        Tuple<int, String> oUser = new Tuple<int, string>(user.Id, user.Name.ToLower());
+                        Tuple<int, String> oUser = new Tuple<int, string>(user.Id, user.Name);
                         oUserList.Add(oUser);
-                        Marshal.ReleaseComObject(user);
+                        ComRelease.Release(user);
                     }
 
                     oUserList.ForEach((u) =>
@@ -78,8 +78,8 @@ namespace SecurityServices.CsConfigMgr
                             pUsers.Delete(u.Item2, u.Item1);
                         }
                     });
-                    Marshal.ReleaseComObject(pUsers);
-                    Marshal.ReleaseComObject(currenUser); 
+                    ComRelease.Release(pUsers);
+                    ComRelease.Release(currenUser); 
                 }
                 #endregion
 
@@ -98,13 +98,13 @@ namespace SecurityServices.CsConfigMgr
                             Tuple<int, String> oProd = new Tuple<int, string>(prod.Id, prod.Name);
                             oProductList.Add(oProd);
                         }
-                        Marshal.ReleaseComObject(prod);
+                        ComRelease.Release(prod);
                     }
 
                     oProductList.ForEach((p) => {
                         pProducts.Delete(p.Item2, p.Item1);
                     });
-                    Marshal.ReleaseComObject(pProducts);
+                    ComRelease.Release(pProducts);
                 }
                 #endregion
 
@@ -116,13 +116,13 @@ namespace SecurityServices.CsConfigMgr
                     foreach (UnitySecurityServer.ISecuritySecurityPolicy secuPol in pSecurityPolicies)
                     {
                         oSecPolList.Add(secuPol.Key);
-                        Marshal.ReleaseComObject(secuPol);
+                        ComRelease.Release(secuPol);
                     }
 
                     oSecPolList.ForEach((sp) => {
                         pSecurityPolicies.Delete(sp);
                     });
-                    Marshal.ReleaseComObject(pSecurityPolicies);
+                    ComRelease.Release(pSecurityPolicies);
                 }
                 #endregion
 
@@ -134,13 +134,13 @@ namespace SecurityServices.CsConfigMgr
                     foreach (UnitySecurityServer.ISecurityCertificate cert in pCertificates)
                     {
                         oCertsIdList.Add(cert.Id);
-                        Marshal.ReleaseComObject(cert);
+                        ComRelease.Release(cert);
                     }
 
                     oCertsIdList.ForEach((c) => {
                         pCertificates.Delete(c);
                     });
-                    Marshal.ReleaseComObject(pCertificates); 
+                    ComRelease.Release(pCertificates); 
                 }
                 #endregion
             }
@@ -200,7 +200,7 @@ namespace SecurityServices.CsConfigMgr
                         { 
                             m_sLogAddedInDatabase += String.Format("\t\t\t   * User Function: {0} // Description: {1}" + "\n", oPerm.Item2, oPerm.Item3); 
                             retVal = INTEROP_RETURN_VALUES.S_OK;
-                            Marshal.ReleaseComObject(pUserFunction);
+                            ComRelease.Release(pUserFunction);
                         }
                         else
                         {
@@ -212,7 +212,7 @@ namespace SecurityServices.CsConfigMgr
                 #endregion 
              
             }
-            if (products != null) Marshal.ReleaseComObject(products);
+            if (products != null) ComRelease.Release(products);
             return retVal;
            
         }
@@ -237,7 +237,7 @@ namespace SecurityServices.CsConfigMgr
                         {
                             m_sLogAddedInDatabase += String.Format("\t\t   -> Security Policy: {0} // Description: {1}" + "\n", key, description);
                             retVal = INTEROP_RETURN_VALUES.S_OK;
-                            Marshal.ReleaseComObject(pSecPols);
+                            ComRelease.Release(pSecPols);
                         }
                         else
                         {
@@ -410,7 +410,7 @@ namespace SecurityServices.CsConfigMgr
             {
                 if(users != null)
                 {
-                    Marshal.ReleaseComObject(users);
+                    ComRelease.Release(users);
                 }
             }
             
@@ -447,7 +447,7 @@ namespace SecurityServices.CsConfigMgr
                             
                             m_sLogAddedInDatabase += String.Format("\t\t   -> Certificate Id: {0} // Name: {1} // description: {2} // Date of last modification: {3}" + "\n", id, name, description, modificationDate);
                             retVal = INTEROP_RETURN_VALUES.S_OK;
-                            Marshal.ReleaseComObject(pCert);
+                            ComRelease.Release(pCert);
                         }
                         else
                         {
@@ -456,7 +456,7 @@ namespace SecurityServices.CsConfigMgr
                         }
 
                     }
-                    Marshal.ReleaseComObject(certs);
+                    ComRelease.Release(certs);
                 }
             }
             catch (Exception e)

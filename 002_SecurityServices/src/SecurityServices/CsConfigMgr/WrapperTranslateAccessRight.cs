@@ -98,7 +98,7 @@ namespace SecurityServices.CsConfigMgr
                         { "SAFE TASK CYCLE TIME MODIFICATION", "SAFE_task_cycle_time_modification"},
                         { "REPLACE SAFETY PROJECT VARIABLE", "Replace_safety_project_variable"},
                         { "PUT OBJECT FROM SAFETY LIBRARY", "Put_object_from_safety_library"},
-                        { "GET AN OBJECT FROM THE SAFETY LIBRAR", "Get_an_object_from_the_safety_library"},
+                        { "GET AN OBJECT FROM THE SAFETY LIBRARY", "Get_an_object_from_the_safety_library"},
                         { "MODIFY SAFETY CONSTANT VALUES", "Modify_safety_constant_values"},
                         { "MODIFY THE SAFETY PROGRAM STRUCTURE", "Modify_the_safety_program_structure"},
                         { "MODIFY SAFETY PROGRAM SECTIONS", "Modify_safety_program_sections"},

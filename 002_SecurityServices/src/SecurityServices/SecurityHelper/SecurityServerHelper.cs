@@ -71,7 +71,7 @@ namespace SecurityServices.SecurityHelper
             bool bRetVal = false;
             if (m_pISecurityServer != null) DisconnectFromServer();
             // Create a new security server object
-            m_pISecurityServer = (UnitySecurityServer.SecurityServer)Activator.CreateInstance(Type.GetTypeFromProgID("SecurityServer.SecurityServer.1"));
+            m_pISecurityServer = new UnitySecurityServer.SecurityServer();
             if (m_pISecurityServer != null)
             {
                 try
@@ -137,18 +137,18 @@ namespace SecurityServices.SecurityHelper
             {
                 if (m_pISecCertificate != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_pISecCertificate);
+                    ComRelease.Release(m_pISecCertificate);
                     m_pISecCertificate = null;
                 }
                 if (m_pISecCertificates != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_pISecCertificates);
+                    ComRelease.Release(m_pISecCertificates);
                     m_pISecCertificates = null;
                 }
                 if (m_pISecurity != null)
                 {
                     m_pISecurity.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_pISecurity);
+                    ComRelease.Release(m_pISecurity);
                     m_pISecurity = null;
                 }
             }
@@ -166,7 +166,7 @@ namespace SecurityServices.SecurityHelper
                 catch { }
                 try
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_pISecurityServer);
+                    ComRelease.Release(m_pISecurityServer);
                     m_pISecurityServer = null;
                 }
                 catch { }
@@ -236,7 +236,7 @@ namespace SecurityServices.SecurityHelper
             {
                 try
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_pISecCertificate);
+                    ComRelease.Release(m_pISecCertificate);
                 }
                 catch { }
                 m_pISecCertificate = null;

@@ -42,7 +42,7 @@ namespace SecurityServices.Tools
             {
                 if (m_pSecurityServer == null)
                 {
-                    m_pSecurityServer = (UnitySecurityServer.SecurityServer)Activator.CreateInstance(Type.GetTypeFromProgID("SecurityServer.SecurityServer.1"));
+                    m_pSecurityServer = new UnitySecurityServer.SecurityServer();
                 }
             }
             catch (Exception e)
@@ -116,7 +116,7 @@ namespace SecurityServices.Tools
                     fcReturn = SecurityServices.CsConfigMgr.INTEROP_RETURN_VALUES.E_CANNOT_CONNECT_SERVER;
                 }
 
-                if (m_pUser != null) Marshal.ReleaseComObject(m_pUser);
+                if (m_pUser != null) ComRelease.Release(m_pUser);
             }
             else
             {
@@ -143,7 +143,7 @@ namespace SecurityServices.Tools
                         m_pSecurity.Save();
                     }
                     m_pSecurity.Close();
-                    Marshal.ReleaseComObject(m_pSecurity);
+                    ComRelease.Release(m_pSecurity);
                     m_pSecurity = null;
                 }
             }
@@ -173,7 +173,7 @@ namespace SecurityServices.Tools
 
                 try
                 {
-                    Marshal.ReleaseComObject(m_pSecurityServer);
+                    ComRelease.Release(m_pSecurityServer);
                 }
                 catch (Exception e)
                 {
@@ -257,10 +257,10 @@ namespace SecurityServices.Tools
                         // Each user enumerated from COM is released in the loop. If an exception
                         // is thrown first, the catch skips the releases for the current item and
                         // for the collection.
-                        Marshal.ReleaseComObject(p_pSecUser);
+                        ComRelease.Release(p_pSecUser);
                         sXml += "</User>";
                     }
-                    Marshal.ReleaseComObject(p_pSecUsers);
+                    ComRelease.Release(p_pSecUsers);
                 }
                 catch (Exception e)
                 {
@@ -353,11 +353,11 @@ namespace SecurityServices.Tools
                             sXml += "</Profiles>";
                         }
 
-                        Marshal.ReleaseComObject(p_pSecProduct);
+                        ComRelease.Release(p_pSecProduct);
                         sXml += "</Product>";
                     }
 
-                    Marshal.ReleaseComObject(p_pSecProducts);
+                    ComRelease.Release(p_pSecProducts);
                 }
                 catch (Exception e)
                 {
@@ -384,9 +384,9 @@ namespace SecurityServices.Tools
                         else
                             lPolicies.Add(p_pPolicy.CatId, new List<string> { sPolicyXml });
 
-                        Marshal.ReleaseComObject(p_pPolicy);
+                        ComRelease.Release(p_pPolicy);
                     }
-                    Marshal.ReleaseComObject(p_aPolicies);
+                    ComRelease.Release(p_aPolicies);
 
                     if (bWriteXml)
                     {
@@ -427,9 +427,9 @@ namespace SecurityServices.Tools
                                 @"<ModificationDate>{6}</ModificationDate>" +
                                 "</Certificate>", p_pCertificate.Id, p_pCertificate.Name, p_pCertificate.CertType, p_pCertificate.Description, p_pCertificate.DistinguishedName, p_pCertificate.Thumbprint, p_pCertificate.ModificationDate);
                         }
-                        Marshal.ReleaseComObject(p_pCertificate);
+                        ComRelease.Release(p_pCertificate);
                     }
-                    Marshal.ReleaseComObject(p_pCertificates);
+                    ComRelease.Release(p_pCertificates);
                 }
                 catch (Exception e)
                 {
