@@ -12,7 +12,6 @@ using SecurityServices.Tools;
 using Cae.Data.Model;
 using Cae.Security;
 using System.Security.Cryptography.X509Certificates;
-using SE.CS.PKI.Certificates;
 using log4net;
 using Log4NetHelper;
 

@@ -1,5 +1,4 @@
 using SE.CS.PKI.Common;
-using SE.CS.PKI.Validation;
 
 namespace SecurityServices.CsConfigMgr
 {
