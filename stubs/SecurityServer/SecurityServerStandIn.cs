@@ -467,7 +467,7 @@ namespace UnitySecurityServer
         private readonly List<Tuple<eCertValidationErrorType, string>> m_Errors = new List<Tuple<eCertValidationErrorType, string>>();
         private readonly List<Tuple<eCertValidationErrorType, uint, string>> m_Warnings = new List<Tuple<eCertValidationErrorType, uint, string>>();
 
-        internal StandInCertificate(StandInDatabase db, int id, eSecurityServerCertificateType type, string name, string dn, string description, string thumbprint, string date, byte[] rawData)
+        public StandInCertificate(StandInDatabase db, int id, eSecurityServerCertificateType type, string name, string dn, string description, string thumbprint, string date, byte[] rawData)
         {
             m_Db = db;
             Id = id;
