@@ -305,7 +305,7 @@ namespace SecurityTests
             Assert.Contains("Security Policy: 41 -- Supervisor role: SECADM", text);
             Assert.Contains("Certificate: 1 -- SECSRV_CertificateType_Whitelist -- Cert0", text);
             Assert.Contains("Certificate: 2 -- SECSRV_CertificateType_RootCa -- Cert1", text);
-            XElement operatorRights = XDocument.Load("secserver-import.xml").Descendants("Profile").Single(p => (string)p.Attribute("Name") == "Operator");
+            XElement operatorRights = XDocument.Load("secserver-import.xml").Descendants("Profiles").Elements("Profile").Single(p => (string)p.Attribute("Name") == "Operator");
             Assert.Equal(new[] { "1", "1", "0" }, operatorRights.Elements("AccessRight").Select(r => (string)r.Attribute("State")));
             File.Delete("secserver-import.xml");
             Assert.EndsWith("secserver-test.csconfig", SecurityServerStandIn.Database.ImportedCsConfig);
