@@ -1,10 +1,4 @@
 using System.Runtime.InteropServices;
-using System.DirectoryServices.Protocols;
-using System.DirectoryServices;
-using SE.CS.PKI.Common;
-using log4net;
-using System.Security.Cryptography.X509Certificates;
-using System.Security.Authentication;
 
 namespace SecurityServices
 {
@@ -101,6 +95,7 @@ namespace SecurityServices
         ResponseError = 0x1005,
         TLSFailure = 0x1006,
         BindError = 0x1007,
+        SearchError = 0x1008,
         
         InvalidCert = 0x2000,
     };

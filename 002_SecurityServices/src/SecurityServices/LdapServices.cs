@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.DirectoryServices;
 using System.DirectoryServices.Protocols;
-using System.Reflection;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using log4net;
-using log4net.Filter;
 
-using SE.CS.PKI.Services;
 using Log4NetHelper;
-using Synolor.Configuration;
 
 namespace SecurityServices
 {
@@ -163,7 +158,7 @@ namespace SecurityServices
             
             m_LDAPserverCert = new Certificate(new X509Certificate2(x509Cert));
 
-            Synolor.Configuration.CertificateValidator validator = new Synolor.Configuration.CertificateValidator();
+            CertificateValidator validator = new CertificateValidator();
             bRes = validator.ValidateServerCert(m_strSrvAddr, m_LDAPserverCert);
             if (!bRes)
             {
