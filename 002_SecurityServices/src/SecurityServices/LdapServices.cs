@@ -276,7 +276,7 @@ namespace SecurityServices
                 if (m_Connection != null) m_Connection.Dispose();
                 m_Connection = null;
 
-			    m_enError = Enum.IsDefined(typeof(LdapResultCode), ldapEx.ErrorCode) ? (LdapResultCode)ldapEx.ErrorCode
+			    if (m_enError != LdapResultCode.InvalidCert) m_enError = Enum.IsDefined(typeof(LdapResultCode), ldapEx.ErrorCode) ? (LdapResultCode)ldapEx.ErrorCode
 				    : LdapResultCode.TLSFailure;
 				m_strErrorMsg = ldapEx.Message + " (" + m_strErrorMsg + ")";
                 Log4NetHelper.LogHelper.Error(m_Logger,
@@ -1194,7 +1194,7 @@ namespace SecurityServices
                 foreach (string tmp in attrbList)
                 {
                     string tmpDN = strDN;
-                    int iFindIdx = tmpDN.ToUpper().IndexOf(tmp, 0);
+                    int iFindIdx = tmpDN.ToUpper().IndexOf(tmp + "=", 0);
                     if (iFindIdx != -1)
                     {
                         strAttrb = tmp;
