@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.DirectoryServices;
 using System.DirectoryServices.Protocols;
-using System.Reflection;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using log4net;
-using log4net.Filter;
 
-using SE.CS.PKI.Services;
 using Log4NetHelper;
-using Synolor.Configuration;
 
 namespace SecurityServices
 {
@@ -163,7 +158,7 @@ namespace SecurityServices
             
             m_LDAPserverCert = new Certificate(new X509Certificate2(x509Cert));
 
-            Synolor.Configuration.CertificateValidator validator = new Synolor.Configuration.CertificateValidator();
+            CertificateValidator validator = new CertificateValidator();
             bRes = validator.ValidateServerCert(m_strSrvAddr, m_LDAPserverCert);
             if (!bRes)
             {
@@ -281,7 +276,7 @@ namespace SecurityServices
                 if (m_Connection != null) m_Connection.Dispose();
                 m_Connection = null;
 
-			    m_enError = Enum.IsDefined(typeof(LdapResultCode), ldapEx.ErrorCode) ? (LdapResultCode)ldapEx.ErrorCode
+			    if (m_enError != LdapResultCode.InvalidCert) m_enError = Enum.IsDefined(typeof(LdapResultCode), ldapEx.ErrorCode) ? (LdapResultCode)ldapEx.ErrorCode
 				    : LdapResultCode.TLSFailure;
 				m_strErrorMsg = ldapEx.Message + " (" + m_strErrorMsg + ")";
                 Log4NetHelper.LogHelper.Error(m_Logger,
@@ -1199,7 +1194,7 @@ namespace SecurityServices
                 foreach (string tmp in attrbList)
                 {
                     string tmpDN = strDN;
-                    int iFindIdx = tmpDN.ToUpper().IndexOf(tmp, 0);
+                    int iFindIdx = tmpDN.ToUpper().IndexOf(tmp + "=", 0);
                     if (iFindIdx != -1)
                     {
                         strAttrb = tmp;
