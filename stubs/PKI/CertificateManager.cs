@@ -4,6 +4,7 @@
 // throw. Written from the callers in SecurityServices only.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -61,11 +62,12 @@ namespace SE.CS.PKI.Services
             RsaKeyPairGenerator keyGenerator = new RsaKeyPairGenerator();
             keyGenerator.Init(new KeyGenerationParameters(new SecureRandom(), parameters.AlgorithmParameter.KeySize));
             AsymmetricCipherKeyPair keys;
-            // Mono's PKCS#12 export loses a private key whose private exponent is a byte or more
-            // shorter than the modulus, so such keys are drawn again.
+            // Mono re-encodes a private key (for its native certificate code and for PKCS#12) with
+            // its numbers padded to full length, and loses the key when a number is a byte or more
+            // shorter than that. Such keys are drawn again.
             do
                 keys = keyGenerator.GenerateKeyPair();
-            while (((RsaPrivateCrtKeyParameters)keys.Private).Exponent.BitLength <= parameters.AlgorithmParameter.KeySize - 8);
+            while (!HasFullLengthNumbers((RsaPrivateCrtKeyParameters)keys.Private));
 
             X509Name name = X509Name.GetInstance(parameters.SubjectName.RawData);
             X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
@@ -148,6 +150,13 @@ namespace SE.CS.PKI.Services
                         return name.Name.ToString();
             }
             return null;
+        }
+
+        private static bool HasFullLengthNumbers(RsaPrivateCrtKeyParameters key)
+        {
+            int length = (key.Modulus.BitLength + 7) / 8;
+            return (key.Exponent.BitLength + 7) / 8 == length
+                && new[] { key.P, key.Q, key.DP, key.DQ, key.QInv }.All(n => (n.BitLength + 7) / 8 == length / 2);
         }
 
         // Mono's X509Store gives a stored certificate its private key from the key container named

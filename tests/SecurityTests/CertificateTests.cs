@@ -113,7 +113,7 @@ namespace SecurityTests
             return CertificateMngt.FindCertCollection(X509FindType.FindByThumbprint, cert.GetThumbprint(), false, location, name).Count > 0;
         }
 
-        public virtual void Dispose()
+        public void Dispose()
         {
             foreach (StoreLocation location in new[] { StoreLocation.LocalMachine, StoreLocation.CurrentUser })
                 foreach (StoreName name in new[] { StoreName.My, StoreName.TrustedPeople, StoreName.Root, StoreName.CertificateAuthority })

@@ -64,16 +64,12 @@ namespace SecurityTests
     }
 
     [Collection("Certificates")]
-    public class CertificateValidationTests : CertificateTestBase
+    public class CertificateValidationTests : CertificateTestBase, IClassFixture<FileServer>
     {
         private static readonly DateTime CrlIssued = new DateTime(DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond, DateTimeKind.Utc).AddHours(-1);
-        private readonly FileServer m_Crls = new FileServer();
+        private readonly FileServer m_Crls;
 
-        public override void Dispose()
-        {
-            m_Crls.Dispose();
-            base.Dispose();
-        }
+        public CertificateValidationTests(FileServer crls) { m_Crls = crls; }
 
         private static ValidationStatus[] Errors(Certificate cert) { return cert.ValidationErrors.Select(e => e.m_ValidStatus).ToArray(); }
 
