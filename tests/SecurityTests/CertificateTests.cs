@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -55,18 +54,17 @@ namespace SecurityTests
         }
 
         /// <summary>
-        /// A certificate issued by ca (a CA that holds its key) for the subject and key given, with
-        /// the extensions given, a CA's basic constraints when isCa, and the CRL distribution point.
+        /// A certificate issued by ca (a CA that holds its key) for the subject and public key given,
+        /// with the extensions given, a CA's basic constraints when isCa, and the CRL distribution point.
         /// </summary>
-        protected Certificate Issue(Certificate ca, X509Name subject, AsymmetricKeyParameter publicKey, X509Extensions extensions, bool isCa, string crlUrl,
-            DateTime? notAfter = null, AsymmetricKeyParameter privateKey = null)
+        protected Certificate Issue(Certificate ca, X509Name subject, AsymmetricKeyParameter publicKey, X509Extensions extensions, bool isCa, string crlUrl)
         {
             X509V3CertificateGenerator gen = new X509V3CertificateGenerator();
             gen.SetSerialNumber(BigInteger.ValueOf(DateTime.UtcNow.Ticks));
             gen.SetIssuerDN(X509Name.GetInstance(ca.X509CertObj.SubjectName.RawData));
             gen.SetSubjectDN(subject);
             gen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-            gen.SetNotAfter(notAfter ?? DateTime.UtcNow.AddDays(30));
+            gen.SetNotAfter(DateTime.UtcNow.AddDays(30));
             gen.SetPublicKey(publicKey);
             foreach (DerObjectIdentifier oid in extensions?.GetExtensionOids() ?? new DerObjectIdentifier[0])
                 if (!oid.Equals(X509Extensions.BasicConstraints))
@@ -79,10 +77,7 @@ namespace SecurityTests
             if (crlUrl != null)
                 gen.AddExtension(X509Extensions.CrlDistributionPoints, false, new CrlDistPoint(new[] { new DistributionPoint(
                     new DistributionPointName(new GeneralNames(new GeneralName(GeneralName.UniformResourceIdentifier, crlUrl))), null, null) }));
-            X509Certificate2 cert = new X509Certificate2(gen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", PrivateKey(ca))).GetEncoded());
-            if (privateKey != null)
-                cert = cert.CopyWithPrivateKey(DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)privateKey));
-            return Track(new Certificate(cert));
+            return Track(new Certificate(new X509Certificate2(gen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", PrivateKey(ca))).GetEncoded())));
         }
 
         protected static AsymmetricKeyParameter PrivateKey(Certificate cert)
@@ -90,12 +85,11 @@ namespace SecurityTests
             return DotNetUtilities.GetRsaKeyPair(cert.X509CertObj.GetRSAPrivateKey()).Private;
         }
 
-        /// <summary>An intermediate CA under ca, with its own key, named by the tag.</summary>
+        /// <summary>An intermediate CA under ca, named by the tag.</summary>
         protected Certificate IssueCa(Certificate ca, string name, string crlUrl)
         {
-            AsymmetricCipherKeyPair keys = DotNetUtilities.GetRsaKeyPair(RSA.Create());
             X509Name subject = new X509Name("CN=" + Tag + name + ",O=" + CertParamConstants.Organization + ",OU=" + CertParamConstants.OrganizationalUnits);
-            return Issue(ca, subject, keys.Public, null, true, crlUrl, null, keys.Private);
+            return Issue(ca, subject, DotNetUtilities.GetRsaKeyPair(RSA.Create()).Public, null, true, crlUrl);
         }
 
         protected static X509KeyUsageExtension Usage(X509Certificate2 cert) { return (X509KeyUsageExtension)cert.Extensions["2.5.29.15"]; }
