@@ -43,15 +43,6 @@ namespace SecurityTests
         }
     }
 
-    /// <summary>
-    /// Impersonation changes the effective uid of the whole process, so these tests run alone.
-    /// </summary>
-    [CollectionDefinition("Impersonation", DisableParallelization = true)]
-    public class ImpersonationCollection
-    {
-    }
-
-    [Collection("Impersonation")]
     public class UserManagerTests : IClassFixture<LocalAccountFixture>
     {
         [Fact]
