@@ -24,6 +24,10 @@ namespace SE.CS.SyslogClient
         private const int AuditFacility = 13;
         private const int NoticeSeverity = 5;
 
+        // The HOSTNAME and PROCID of every message, read once.
+        private static readonly string s_HostName = Field(Dns.GetHostName());
+        private static readonly int s_ProcessId = Process.GetCurrentProcess().Id;
+
         public static string AppName { get; set; }
 
         public static ISyslogMessageSender Sender { get; set; }
@@ -87,7 +91,7 @@ namespace SE.CS.SyslogClient
             string line = string.Format(CultureInfo.InvariantCulture, "<{0}>1 {1} {2} {3} {4} {5} {6} {7}",
                 facility * 8 + NoticeSeverity,
                 DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture),
-                Field(Dns.GetHostName()), Field(AppName), Process.GetCurrentProcess().Id, msgId, data, text);
+                s_HostName, Field(AppName), s_ProcessId, msgId, data, text);
             sender.Send(Encoding.UTF8.GetBytes(line));
         }
 
