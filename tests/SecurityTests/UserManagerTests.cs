@@ -27,9 +27,9 @@ namespace SecurityTests
             Run("userdel", UserName, null);
         }
 
-        private static int Run(string command, string arguments, string input)
+        internal static int Run(string command, string arguments, string input)
         {
-            var start = new ProcessStartInfo(command, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true };
+            var start = new ProcessStartInfo(command, arguments) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             using (Process process = Process.Start(start))
             {
                 if (input != null)
@@ -84,13 +84,43 @@ namespace SecurityTests
         }
 
         [Fact]
-        public void WinNTAccountCallsFailWithoutThrowing()
+        public void LocalAccountLifecycle()
         {
+            const string name = "sectestlocal";
+            const string defaultPassword = "<DEFAULT_LOCAL_ACCOUNT_PASSWORD>";
+            bool groupMade = LocalAccountFixture.Run("getent", "group M580SecuredUsers", null) != 0;
+            LocalAccountFixture.Run("userdel", name, null);
             IUserManager manager = new UserManager();
-            Assert.False(manager.IsUserExits(LocalAccountFixture.UserName));
-            Assert.False(manager.AddLocalAccount("sectestother"));
-            Assert.False(manager.UpdateLocalAccountPass(LocalAccountFixture.UserName, "x"));
-            Assert.False(manager.DeleteLocalAccount(LocalAccountFixture.UserName));
+            IntPtr token = IntPtr.Zero;
+            try
+            {
+                Assert.True(manager.AddLocalAccount(name));
+                Assert.Equal(0, LocalAccountFixture.Run("getent", "passwd " + name, null));
+                Assert.Equal(0, LocalAccountFixture.Run("sh", "-c \"id -nG " + name + " | grep -qw M580SecuredUsers\"", null));
+                Assert.True(manager.IsUserExits(name));
+                Assert.True(manager.Authenticate(".", name, defaultPassword, ref token));
+
+                Assert.True(manager.UpdateLocalAccountPass(name, "N3w-secret"));
+                Assert.True(manager.Authenticate(".", name, "N3w-secret", ref token));
+                Assert.False(manager.Authenticate(".", name, defaultPassword, ref token));
+                Assert.False(manager.UpdateLocalAccountPass(name, "Other-secret"));
+
+                // An account that exists already is left as it is.
+                Assert.True(manager.AddLocalAccount(name));
+                Assert.True(manager.Authenticate(".", name, "N3w-secret", ref token));
+
+                Assert.True(manager.DeleteLocalAccount(name));
+                Assert.False(manager.IsUserExits(name));
+                Assert.False(manager.DeleteLocalAccount(name));
+            }
+            finally
+            {
+                LocalAccountFixture.Run("userdel", name, null);
+                if (groupMade)
+                {
+                    LocalAccountFixture.Run("groupdel", "M580SecuredUsers", null);
+                }
+            }
         }
     }
 }
