@@ -86,7 +86,7 @@ namespace SE.CS.PKI.Services
                 extensions.AddRange(parameters.CertificateExtensions);
             foreach (X509Extension extension in extensions)
                 if (extension != null)
-                    generator.AddExtension(extension.Oid.Value, extension.Critical, Asn1Object.FromByteArray(extension.RawData));
+                    generator.AddExtension(new DerObjectIdentifier(extension.Oid.Value), new Org.BouncyCastle.Asn1.X509.X509Extension(extension.Critical, new DerOctetString(extension.RawData)));
 
             X509Certificate certificate = generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
             RSA key = PersistKey(certificate, (RsaPrivateCrtKeyParameters)keys.Private);

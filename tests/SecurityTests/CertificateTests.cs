@@ -68,7 +68,7 @@ namespace SecurityTests
             gen.SetPublicKey(publicKey);
             foreach (DerObjectIdentifier oid in extensions?.GetExtensionOids() ?? new DerObjectIdentifier[0])
                 if (!oid.Equals(X509Extensions.BasicConstraints))
-                    gen.AddExtension(oid, extensions.GetExtension(oid).IsCritical, extensions.GetExtension(oid).GetParsedValue());
+                    gen.AddExtension(oid, extensions.GetExtension(oid));
             if (isCa)
             {
                 gen.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(true));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -8,6 +9,7 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
@@ -169,8 +171,9 @@ namespace SecurityTests
             Assert.Equal(ValidationStatus.Revoked, revoked.ValidationWarnings.Single().m_ValidStatus);
 
             Assert.False(Mngt.ValidateCertificate(null, unknown));
-            Assert.All(Errors(unknown), e => Assert.Equal(ValidationStatus.RevocationStatusUnknown, e));
+            Assert.Equal(new[] { ValidationStatus.RevocationStatusUnknown }, Errors(unknown));
             Assert.True(Mngt.IsAcceptable(unknown));
+            Assert.Empty(unknown.ValidationErrors);
             Assert.Equal(ValidationPolicy.EnforceStatusCheck, unknown.ValidationWarnings.Single().m_Policy);
         }
 
@@ -245,7 +248,7 @@ namespace SecurityTests
         public void Enrolment_RequestsExportsZipsAndBindsTheIssuedCertificate()
         {
             CertificateEnrollment enrol = new CertificateEnrollment();
-            Assert.True(enrol.CreateCSRequest(Tag + "Csr", CertAuthenticationType.WebClientServerAuthentication, "", null, "s3cret", null, null, Sans("csr.test")));
+            Assert.True(enrol.CreateCSRequest(Tag + "Csr", CertAuthenticationType.WebClientServerAuthentication, "", "Operator", "s3cret", null, null, Sans("csr.test")));
             Certificate requester = Track((Certificate)enrol.GetCertificateObj());
             Assert.True(InStore(requester, StoreName.My, StoreLocation.CurrentUser));
             Pkcs10CertificationRequest request = new Pkcs10CertificationRequest(enrol.GetCSRequestBuffer());
@@ -255,6 +258,8 @@ namespace SecurityTests
             Assert.Equal(new[] { "1.3.6.1.5.5.7.3.1", "1.3.6.1.5.5.7.3.2" },
                 ExtendedKeyUsage.GetInstance(requested.GetExtensionParsedValue(X509Extensions.ExtendedKeyUsage)).GetAllUsages().Select(u => u.Id));
             Assert.Equal("csr.test", GeneralNames.GetInstance(requested.GetExtensionParsedValue(X509Extensions.SubjectAlternativeName)).GetNames()[0].Name.ToString());
+            Assert.Equal(Encoding.ASCII.GetBytes("Operator"), requested.GetExtension(new DerObjectIdentifier(SE.CS.PKI.Common.Constants.RoleExtension.Value)).Value.GetOctets());
+            Assert.Equal(Encoding.ASCII.GetBytes("Operator"), requester.X509CertObj.Extensions[SE.CS.PKI.Common.Constants.RoleExtension.Value].RawData);
             Assert.Contains(request.GetCertificationRequestInfo().Attributes.OfType<Asn1Encodable>().Select(a => AttributePkcs.GetInstance(a)),
                 a => a.AttrType.Equals(PkcsObjectIdentifiers.Pkcs9AtChallengePassword) && a.AttrValues[0].ToString() == "s3cret");
 
@@ -263,6 +268,12 @@ namespace SecurityTests
             string[] pem = File.ReadAllLines(csrPath);
             Assert.Equal("-----BEGIN CERTIFICATE REQUEST-----", pem.First());
             Assert.Equal(enrol.GetCSRequestBuffer(), Convert.FromBase64String(string.Concat(pem.Skip(1).Take(pem.Length - 2))));
+            using (Process openssl = Process.Start(new ProcessStartInfo("openssl", "req -verify -noout -in " + csrPath) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                Assert.Contains("verify OK", openssl.StandardError.ReadToEnd());
+                openssl.WaitForExit();
+                Assert.Equal(0, openssl.ExitCode);
+            }
             Assert.False(enrol.ExportCSRequest(Path.Combine(Dir, "request.txt")));
             Assert.Equal(CertMngtErrorType.FileExtensionError, enrol.GetLastError());
 

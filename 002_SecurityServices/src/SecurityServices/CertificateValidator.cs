@@ -923,21 +923,6 @@ namespace SecurityServices
             {
                 if (!IsRevocStatusUnknown(validRes))
                     IsRevoked(validRes);
-                else
-                {
-                    // Get RevocationStagus unknown text
-                    foreach (CertificateValidationError itmValidErr in validRes.CertificateValidationErrors)
-                    {
-                        if (itmValidErr.X509ValidationStatus == X509ValidationStatus.RevocationStatusUnknown)
-                        {
-                            ValidationError vErr;
-                            vErr.m_ValidStatus = itmValidErr.X509ValidationStatus;
-                            vErr.m_strValidMsg = itmValidErr.ValidationMessage;
-                            m_CurrCert.ValidationErrors.Add(vErr);
-                            break;
-                        }
-                    }
-                }
             }
             Log4NetHelper.LogHelper.Debug(m_Logger, "CertificateValidator->End ValidateCASigned");
         }
