@@ -765,7 +765,7 @@ internal struct NativeStruct : IDisposable
 		if (Status == BlockState.Owned)
 		{
 			BlockHeader header = default(BlockHeader);
-			Marshal.PtrToStructure(DataPointer, header);
+			header = (BlockHeader)Marshal.PtrToStructure(DataPointer, typeof(BlockHeader));
 			header.Dispose();
 			Marshal.DestroyStructure(DataPointer, typeof(BlockHeader));
 		}
