@@ -71,6 +71,7 @@ internal partial class RegistryHelper
 			if (subKey != null)
 			{
 				object registryReturn = subKey.GetValue(valueName);
+				subKey.Close();
 				if (registryReturn != null)
 				{
 					value = registryReturn.ToString();
@@ -90,6 +91,7 @@ internal partial class RegistryHelper
 		if (subKey != null)
 		{
 			registryReturn = subKey.GetValue(name);
+			subKey.Close();
 		}
 
 		if (registryReturn != null)

@@ -90,6 +90,7 @@ partial class RegistryHelper
 			{
 				object rawValue = null;
 				rawValue = key.GetValue(valueName);
+				key.Close();
 				if (rawValue != null)
 				{
 					value = rawValue.ToString();
@@ -116,6 +117,7 @@ partial class RegistryHelper
 		if (key != null)
 		{
 			rawValue = key.GetValue(valueName);
+			key.Close();
 		}
 		if (rawValue != null)
 		{
