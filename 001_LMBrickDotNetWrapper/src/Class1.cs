@@ -105,6 +105,14 @@ internal partial class RegistryHelper
 			{
 				tempReturnValue = (uint)defaultValue;
 			}
+			catch (OverflowException)
+			{
+				tempReturnValue = (uint)defaultValue;
+			}
+			catch (FormatException)
+			{
+				tempReturnValue = (uint)defaultValue;
+			}
 		}
 		return tempReturnValue;
 	}

@@ -129,6 +129,14 @@ partial class RegistryHelper
 			{
 				result = defaultValue;
 			}
+			catch (OverflowException)
+			{
+				result = defaultValue;
+			}
+			catch (FormatException)
+			{
+				result = defaultValue;
+			}
 		}
 		return result;
 	}
