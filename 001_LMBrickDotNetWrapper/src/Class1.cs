@@ -343,6 +343,13 @@ internal sealed class ConfigStore : RegistryHelper
 			{
 				written = false;
 			}
+			finally
+			{
+				subKey.Close();
+			}
+		}
+		else if (subKey != null)
+		{
 			subKey.Close();
 		}
 		return written;

@@ -98,6 +98,13 @@ sealed class ConfigStore : RegistryHelper
 					success = false;
 				}
 			}
+			finally
+			{
+				key.Close();
+			}
+		}
+		else if (key != null)
+		{
 			key.Close();
 		}
 		return success;
