@@ -653,28 +653,34 @@ namespace LMBrickDotNetWrapper
 
             try
             {
-                returnValue = NativeLicenseApi.LMBrickGetJobAttribute(job, attribute, refVariableAttributeValue,
-                                                        currentLanguage, Languageinstance29);
-            }
-            catch (EntryPointNotFoundException)
-            {
-                returnValue = BrickApiException;
-            }
-            if (returnValue == BrickSuccess)
-            {
-                // The value is copied out only on success. On failure attributeValue keeps the
-                // caller's value.
-                attributeValue = Marshal.ReadInt32(refVariableAttributeValue);
-                string inLine_ReturnValueErrorCode_0_1;
-                ConfigStore.CallHostPairJ(currentLanguage, returnValue, out inLine_ReturnValueErrorCode_0_1);
-                if (string.Compare(inLine_ReturnValueErrorCode_0_1, Languageinstance29.ToString(), StringComparison.Ordinal)
-                    != 0)
+                try
                 {
-                    returnValue = BrickInvalidLanguageResourceDll;
+                    returnValue = NativeLicenseApi.LMBrickGetJobAttribute(job, attribute, refVariableAttributeValue,
+                                                            currentLanguage, Languageinstance29);
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    returnValue = BrickApiException;
+                }
+                if (returnValue == BrickSuccess)
+                {
+                    // The value is copied out only on success. On failure attributeValue keeps the
+                    // caller's value.
+                    attributeValue = Marshal.ReadInt32(refVariableAttributeValue);
+                    string inLine_ReturnValueErrorCode_0_1;
+                    ConfigStore.CallHostPairJ(currentLanguage, returnValue, out inLine_ReturnValueErrorCode_0_1);
+                    if (string.Compare(inLine_ReturnValueErrorCode_0_1, Languageinstance29.ToString(), StringComparison.Ordinal)
+                        != 0)
+                    {
+                        returnValue = BrickInvalidLanguageResourceDll;
+                    }
                 }
             }
-            // The buffer is released here, after the value has been read.
-            Marshal.FreeHGlobal(refVariableAttributeValue);
+            finally
+            {
+                // The buffer is released here, after the value has been read.
+                Marshal.FreeHGlobal(refVariableAttributeValue);
+            }
 
             return returnValue;
         }
