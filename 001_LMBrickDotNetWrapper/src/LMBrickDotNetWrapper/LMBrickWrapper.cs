@@ -16,7 +16,7 @@ namespace LMBrickDotNetWrapper
     {
         /// <summary>
         /// Default language ID. It is used when no language is given, and it is recorded whenever
-        /// the language DLL load falls back to the US English directory.
+        /// the language DLL is loaded from the US English directory instead.
         /// </summary>
         private const uint LanguageUSA = 1033;
         /// <summary>
@@ -929,10 +929,12 @@ namespace LMBrickDotNetWrapper
             {
                 // Load the native DLL as a data file.
                 this.languageResourceDllPtr = NativeLicenseApi.LMBrickLoadLibraryEx(languageDllPath, IntPtr.Zero, LoadLibraryAsDatafile);
-                // Records the requested language only when its own directory held the DLL.
-                this.currentLanguageId = languageId;
-
-                returnValue = true;
+                // Records the requested language only when its own directory held the DLL and it loaded.
+                if (this.languageResourceDllPtr != IntPtr.Zero)
+                {
+                    this.currentLanguageId = languageId;
+                    returnValue = true;
+                }
             }
             else
             {
@@ -949,15 +951,17 @@ namespace LMBrickDotNetWrapper
                         this.languageResourceDllPtr = NativeLicenseApi.LMBrickLoadLibraryEx(languageDllPath, IntPtr.Zero, LoadLibraryAsDatafile);
                         // Records 1033, not languageId. LMSetLanguage will try the requested ID
                         // again next time because it differs.
-                        this.currentLanguageId = LanguageUSA;
-
-                        returnValue = true;
+                        if (this.languageResourceDllPtr != IntPtr.Zero)
+                        {
+                            this.currentLanguageId = LanguageUSA;
+                            returnValue = true;
+                        }
                     }
                 }
             }
 
-            // False when neither file exists. The handle and currentLanguageId are then left as
-            // they were.
+            // False when neither file exists or the load fails. currentLanguageId is then left as
+            // it was, and so is the handle unless a load failed.
             return returnValue;
         }
 
