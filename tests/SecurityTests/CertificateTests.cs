@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Principal;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
@@ -168,6 +170,10 @@ namespace SecurityTests
 
             Assert.Null(Mngt.CreateSelfSignedCertificate("", CertAuthenticationType.NoAuthentication, "", 0, 0, null, null, null));
             Assert.Equal(CertMngtErrorType.EmptyOrNull, Mngt.GetLastError());
+
+            // The key's access list grants nothing to every authenticated user.
+            byte[] descriptor = CertificateParamHelper.GetCngKeyCreationParameters("Microsoft Software Key Storage Provider").Parameters.Single(p => p.Name == "Security Descr").GetValue();
+            Assert.DoesNotContain(new RawSecurityDescriptor(descriptor, 0).DiscretionaryAcl.Cast<CommonAce>(), a => a.SecurityIdentifier.IsWellKnown(WellKnownSidType.AuthenticatedUserSid));
         }
 
         [Fact]

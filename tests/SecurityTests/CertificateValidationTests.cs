@@ -209,6 +209,15 @@ namespace SecurityTests
             Certificate bare = Issue(root, new X509Name("CN=" + Tag + "Bare"), DotNetUtilities.GetRsaKeyPair(RSA.Create()).Public, null, false, null);
             Assert.False(validator.ValidateServerCert("bare.test", bare));
             Assert.Contains(ValidationStatus.InvalidServerIdentity, Errors(bare));
+
+            // A peer of the issuer in the whitelist store trusts what that issuer signed, not what a namesake signed.
+            Certificate ca = Root("PeerCA"), namesake = SelfSigned("PeerCA");
+            Assert.True(Mngt.AddCertificateToWhiteListStore(IssueCa(ca, "Peer", null)));
+            Certificate genuine = IssueCa(ca, "Genuine", null), forged = IssueCa(namesake, "Forged", null);
+            validator.ValidateServerCert("x.test", genuine);
+            Assert.DoesNotContain(ValidationStatus.NotInTrustedStore, Errors(genuine));
+            validator.ValidateServerCert("x.test", forged);
+            Assert.Contains(ValidationStatus.NotInTrustedStore, Errors(forged));
         }
 
         [Fact]
@@ -301,6 +310,9 @@ namespace SecurityTests
             Assert.True(enrol.CreateZipCSRList(new[] { Tag + "Source", Tag + "Second" }, zip, "", null));
             using (ZipArchive archive = ZipFile.OpenRead(zip))
                 Assert.Equal(new[] { Tag + "Source.csr", Tag + "Second.csr" }, archive.Entries.Select(e => e.Name));
+            Assert.False(enrol.CreateZipCSRList(new[] { Tag + "Source", Tag + "Missing" }, zip, "", null));
+            using (ZipArchive archive = ZipFile.OpenRead(zip))
+                Assert.Equal(new[] { Tag + "Source.csr" }, archive.Entries.Select(e => e.Name));
         }
     }
 }

@@ -427,35 +427,36 @@ namespace SecurityServices
                 if (File.Exists(strZipFilePath))
                     File.Delete(strZipFilePath);
 
-                ZipArchive pZipArch = ZipFile.Open(strZipFilePath, ZipArchiveMode.Create);
-
-                foreach (string sCommonName in sCertCommonNamesList)
+                // The archive is closed on every way out, so a list stopped early leaves a
+                // readable archive of the requests made so far.
+                using (ZipArchive pZipArch = ZipFile.Open(strZipFilePath, ZipArchiveMode.Create))
                 {
-                    //Create csr for previously generated certificate from local machine storage
-                    if (!CreateCSRFromExistingCertificate(sCommonName, strCryptoProvider, null, strChallengePassword))
-                        return bRet;
-
-                    // The entry name is the common name plus ".csr". Two equal names in the list
-                    // give two entries with the same name.
-                    ZipArchiveEntry pZipArchEntry = pZipArch.CreateEntry(sCommonName + ".csr", CompressionLevel.Optimal);
-
-                    using (Stream st = pZipArchEntry.Open())
+                    foreach (string sCommonName in sCertCommonNamesList)
                     {
-                        using (StreamWriter stW = new StreamWriter(st))
-                        {
-                            StringBuilder sb = new StringBuilder();
-                            sb.AppendLine("-----BEGIN CERTIFICATE REQUEST-----");
-                            // m_CertSignReq holds only the request for the current name. The zip
-                            // stays the one place where every request in the list is kept.
-                            sb.AppendLine(Convert.ToBase64String(m_CertSignReq, Base64FormattingOptions.InsertLineBreaks));
-                            sb.Append("-----END CERTIFICATE REQUEST-----");
+                        //Create csr for previously generated certificate from local machine storage
+                        if (!CreateCSRFromExistingCertificate(sCommonName, strCryptoProvider, null, strChallengePassword))
+                            return bRet;
 
-                            stW.Write(sb);
+                        // The entry name is the common name plus ".csr". Two equal names in the list
+                        // give two entries with the same name.
+                        ZipArchiveEntry pZipArchEntry = pZipArch.CreateEntry(sCommonName + ".csr", CompressionLevel.Optimal);
+
+                        using (Stream st = pZipArchEntry.Open())
+                        {
+                            using (StreamWriter stW = new StreamWriter(st))
+                            {
+                                StringBuilder sb = new StringBuilder();
+                                sb.AppendLine("-----BEGIN CERTIFICATE REQUEST-----");
+                                // m_CertSignReq holds only the request for the current name. The zip
+                                // stays the one place where every request in the list is kept.
+                                sb.AppendLine(Convert.ToBase64String(m_CertSignReq, Base64FormattingOptions.InsertLineBreaks));
+                                sb.Append("-----END CERTIFICATE REQUEST-----");
+
+                                stW.Write(sb);
+                            }
                         }
                     }
                 }
-
-                pZipArch.Dispose();
 
                 bRet = true;
                 m_enError = CertMngtErrorType.NoError;

@@ -107,12 +107,17 @@ namespace SecurityServices
                 //
                 CryptoKeySecurity cKeySecurity = new CryptoKeySecurity();
                 //
-                // grant full access to all authenticated users:  
+                // grant full access to the system and the administrators only:
                 //
 
                 cKeySecurity.AddAccessRule(
                     new CryptoKeyAccessRule(
-                        new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null),
+                        new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null),
+                        CryptoKeyRights.FullControl,
+                        AccessControlType.Allow));
+                cKeySecurity.AddAccessRule(
+                    new CryptoKeyAccessRule(
+                        new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null),
                         CryptoKeyRights.FullControl,
                         AccessControlType.Allow));
 

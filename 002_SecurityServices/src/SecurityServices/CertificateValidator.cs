@@ -945,10 +945,13 @@ namespace SecurityServices
                 {
                     if (!x509Cert.IsSelfSigned())
                     {
+                        // A trusted peer of the same issuer counts only when the certificate
+                        // chains to that issuer in the stores and its signature verifies.
                         bReturn = (CertificateMngt.FindCertCollection(X509FindType.FindByIssuerDistinguishedName,
                                                                         x509Cert.Issuer, false,
                                                                         StoreLocation.LocalMachine,
-                                                                        StoreName.TrustedPeople).Count > 0);
+                                                                        StoreName.TrustedPeople).Count > 0) &&
+                                  IsSignedByStoredIssuer(x509Cert);
                     }
 
                     if (!bReturn)
@@ -965,6 +968,17 @@ namespace SecurityServices
             Log4NetHelper.LogHelper.Debug(m_Logger, "CertificateValidator->End IsInTrustedStore");
 
             return bReturn;
+        }
+
+        private static bool IsSignedByStoredIssuer(X509Certificate2 x509Cert)
+        {
+            using (X509Chain chain = new X509Chain())
+            {
+                chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                chain.Build(x509Cert);
+                return chain.ChainElements.Count > 1 &&
+                       !chain.ChainStatus.Any(s => s.Status == X509ChainStatusFlags.NotSignatureValid);
+            }
         }
 
         private bool IsInTrustedStore(CertificateValidationResult validRes)
@@ -1245,7 +1259,9 @@ namespace SecurityServices
                         {
                             IPHostEntry hostIP = Dns.GetHostEntry(srvAddr);
                             bAddrMismatch = true;
-                            bReturn = IsInSANList(hostIP.HostName, altList.GetSANnamesList);
+                            // The reverse name counts only when it resolves back to the address.
+                            bReturn = IsInSANList(hostIP.HostName, altList.GetSANnamesList) &&
+                                      Dns.GetHostAddresses(hostIP.HostName).Contains(srvAddr);
                         }
                         catch
                         {
