@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -216,12 +217,22 @@ namespace SecurityTests
             }
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void LeaveAContext()
+        {
+            new Context();
+        }
+
         [Fact]
         public void ContextRegistersAndUnregistersTheProvider()
         {
             IContext context = new Context();
             var provider = new Provider();
             Assert.True(context.RegisterProvider(provider));
+            Assert.Same(provider, Context.getSyslogMessageFactoryProvider());
+            LeaveAContext();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Assert.Same(provider, Context.getSyslogMessageFactoryProvider());
             Assert.False(context.UnregisterProvider(new Provider()));
             Assert.Same(provider, Context.getSyslogMessageFactoryProvider());

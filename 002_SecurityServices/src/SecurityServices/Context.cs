@@ -12,12 +12,17 @@ namespace SecurityServices
         private static ISyslogMessageFactoryProvider s_provider;
 
         /// <summary>
-        /// The finalizer of any Context clears the shared provider, even if another instance
-        /// registered it.
+        /// The provider that this instance registered.
+        /// </summary>
+        private ISyslogMessageFactoryProvider m_provider;
+
+        /// <summary>
+        /// The finalizer clears the shared provider only when this instance registered it.
         /// </summary>
         ~Context()
         {
-            s_provider = null;
+            if (s_provider == m_provider)
+                s_provider = null;
         }
 
         /**
@@ -27,6 +32,7 @@ namespace SecurityServices
         {
             // Replaces any provider already registered. Always returns true.
             s_provider = provider;
+            m_provider = provider;
             return true;
         }
 
@@ -51,7 +57,7 @@ namespace SecurityServices
         public static ISyslogMessageFactoryProvider getSyslogMessageFactoryProvider()
         {
             // May return null if no provider is registered, or after it was unregistered or
-            // cleared by a finalizer.
+            // cleared by the finalizer of the Context that registered it.
             return s_provider;
         }
     }
