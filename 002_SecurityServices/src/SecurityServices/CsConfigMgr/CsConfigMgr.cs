@@ -34,6 +34,7 @@ namespace SecurityServices.CsConfigMgr
     {
         private static readonly ILog m_Logger = LogManager.GetLogger(typeof(CsConfigMgr));
         internal readonly List<string> m_ModelToAdd;
+        private readonly List<string> m_InstalledModels;
 
         /// <summary>
         /// use m_lDTMErrorList to know all error related to the list of DTM permissions.
@@ -96,6 +97,7 @@ namespace SecurityServices.CsConfigMgr
                     // By default API allows ControlExpert to be set.
                     m_ModelToAdd = new List<string>() { CEModelName };
                 }
+                m_InstalledModels = new List<string>(m_ModelToAdd);
             }
 
             // Get the parameter of the dll and 
@@ -230,11 +232,13 @@ namespace SecurityServices.CsConfigMgr
                             if (true == isContentValid)
                             {
                                 #region Check if model added was really in the Cs-config file
-                                // ToList takes a copy, so names can be removed from m_ModelToAdd
-                                // while looping. After this step the list holds only models that
-                                // are both installed and present in the file, and later lookups by
-                                // name rely on that.
-                                foreach (string sModelName in m_ModelToAdd.ToList())
+                                // m_ModelToAdd starts again from the installed models, and names
+                                // are removed from it while looping over those. After this step
+                                // the list holds only models that are both installed and present
+                                // in this file, and later lookups by name rely on that.
+                                m_ModelToAdd.Clear();
+                                m_ModelToAdd.AddRange(m_InstalledModels);
+                                foreach (string sModelName in m_InstalledModels)
                                 {
                                     var model = m_database.Models.Find(m => m.Name == sModelName);
                                     if (null == model)
@@ -274,10 +278,13 @@ namespace SecurityServices.CsConfigMgr
             catch (Exception ex)
             {
                 // An exception thrown here, including a failed decryption, leaves the result at
-                // S_FALSE. m_database keeps whatever it held before, and if that was a good file
-                // it can still be provided afterwards.
+                // S_FALSE.
                 LogHelper.Error(m_Logger, String.Format("** Error: {0}\n\t\t-> Source: {1}\n\t\t-> StackTrace: {2}", ex.Message, ex.Source, ex.StackTrace));
             }
+
+            // A file that is not accepted leaves nothing to provide, not even an earlier file.
+            if (INTEROP_RETURN_VALUES.S_OK != result)
+                m_database = null;
 
             LogHelper.Debug(m_Logger, "..... ReadCSConfig ..... End\n");
 
@@ -615,6 +622,12 @@ namespace SecurityServices.CsConfigMgr
                                 .Where(p => p.UserId == user.Id && p.PasswordType == UserPasswordType.ValidSecuredDomain)
                                 .OrderByDescending(p => p.CreateDate)
                                 .FirstOrDefault();
+                            // A user without such a password can't be added; the others still are.
+                            if (null == sPsswrd)
+                            {
+                                LogHelper.Error(m_Logger, String.Format("** Error: User {0} has no password in the file and is not added.", user.Username));
+                                continue;
+                            }
                             // #2.2 Get hashed password.
                             var bPsswrd = sPsswrd.PasswordSha256;
                             // #2.3 Convert hashed value in String.
@@ -660,12 +673,16 @@ namespace SecurityServices.CsConfigMgr
                             }                            
                         }
 
-                        // Each policy overwrites result, so only the last policy's outcome decides
-                        // whether certificates are added. With no policies, result stays S_OK.
+                        // The first policy that fails stops the loop, and certificates are not
+                        // added. With no policies, result stays S_OK.
                         result = m_SecurityServer.AddSecurityPolicyInDatabase(policy.Key,
                             policy.CategoryId,
                             sValue,
                             policy.Description);
+                        if (INTEROP_RETURN_VALUES.S_OK != result)
+                        {
+                            break;
+                        }
                     }
 
                     m_SecurityServer.m_sLogAddedInDatabase += "\t ----- ............................................\n";
@@ -680,7 +697,7 @@ namespace SecurityServices.CsConfigMgr
                     whitelist = new List<Tuple<X509Certificate2, int>>();
                     foreach (Cae.Data.Model.Certificate certificate in m_database.Certificates)
                     {
-                        // As with policies, only the last certificate's result is returned. The
+                        // As with policies, the first certificate that fails stops the loop. The
                         // ref list gathers the certificates that are later placed in the Windows
                         // stores.
                         result = m_SecurityServer.AddCertificateInDatabase(certificate.Id, certificate.Name,
@@ -688,6 +705,10 @@ namespace SecurityServices.CsConfigMgr
                             certificate.DistinguishedNameSpecified ? certificate.DistinguishedName : "",
                             certificate.Description, certificate.Data, certificate.ModificationDate,
                             ref whitelist);
+                        if (INTEROP_RETURN_VALUES.S_OK != result)
+                        {
+                            break;
+                        }
                     }
 
                     m_SecurityServer.m_sLogAddedInDatabase += "\t ----- .......................................\n";
