@@ -80,6 +80,9 @@ namespace SecurityTests
                 Assert.Equal(new[] { "operators" }, ldap.GetParticipationGroups());
                 Assert.Equal(new[] { "cn=operators,ou=groups,dc=example,dc=com" }, ldap.UserNetworkGroups);
                 Assert.False(ldap.CheckGroupListAgainstServerGroup(new[] { "admins" }));
+                // Later checks use the groups already fetched; the server is not asked again.
+                ldap.Dispose();
+                Assert.True(ldap.CheckGroupListAgainstServerGroup(new[] { "operators" }));
             }
         }
 

@@ -702,7 +702,7 @@ namespace SecurityServices
                     break;
                 case LoginType.userPrincipalName:
 
-                    strRes = "(userPrincipalName=" + strUser + "*))";
+                    strRes = "(userPrincipalName=" + EscapeLdapFilterValue(m_strUPN) + "))";
                     break;
 
                 case LoginType.domainUser:
@@ -891,7 +891,7 @@ namespace SecurityServices
                     "Group list parameter is empty or null");
 
                 if (m_UserParticipationGroups.Count > 0) m_UserParticipationGroups.Clear();
-                if (m_UserNetworkGroups.Count == 0) bRes = GetUserGroupListFromServer();
+                bRes = m_UserNetworkGroups.Count > 0 || GetUserGroupListFromServer();
                 if (bRes && m_UserNetworkGroups.Count > 0)
                 {
                     foreach (string strAppGroup in strGroupList)
