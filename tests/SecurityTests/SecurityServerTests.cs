@@ -104,10 +104,14 @@ namespace SecurityTests
             {
                 Assert.ThrowsAny<Exception>(() => bare.IsCertInExpirationPeriod(cert, out days));
                 Assert.Equal(CertMngtErrorType.NotFound, bare.GetLastError());
+
+                // A new session reads the policies that the server holds now.
+                Policy(1, "CertificateRenewalThreshold", "80");
+                Policy(2, "Certificate mode", "0");
+                bare.ConnectToServer("", Secure(""));
+                Assert.True(bare.IsCertInExpirationPeriod(cert, out days));
             }
 
-            Policy(1, "CertificateRenewalThreshold", "80");
-            Policy(2, "Certificate mode", "0");
             using (SecurityServerHelper helper = new SecurityServerHelper())
             {
                 Assert.True(helper.IsCertInExpirationPeriod(cert, out days));
@@ -149,6 +153,7 @@ namespace SecurityTests
         public void ToolsShowWhatTheServerHolds()
         {
             Policy(41, "Certificate mode", "1");
+            Policy(3, "Banner \"A & B\"", "<none>");
             Whitelist(MakeCert("ShownPeer", -1, 30));
             SecurityServerTools tools = new SecurityServerTools();
             tools.ConnectToServer(SecurityServerStandIn.FreshSupervisor, Supervisor, "db");
@@ -162,6 +167,7 @@ namespace SecurityTests
             Assert.Contains("Certificate: 7 -- SECSRV_CertificateType_Whitelist -- ShownPeer", text);
             XDocument xml = XDocument.Load("secserver-show.xml");
             Assert.Equal("Certificate Management - Certificate Policy", xml.Descendants("Category").Single().Attribute("InterpretedName").Value);
+            Assert.Equal("<none>", xml.Descendants("SecurityPolicy").Single(p => (string)p.Attribute("Description") == "Banner \"A & B\"").Attribute("Value").Value);
             File.Delete("secserver-show.xml");
         }
 
@@ -319,6 +325,47 @@ namespace SecurityTests
                     store.Remove(entry.Item2);
                 }
             }
+        }
+
+        [Fact]
+        public void CsConfigProvidesAnAcceptedFileOnlyAndReportsWhatFails()
+        {
+            CsConfigMgr mgr = new CsConfigMgr();
+            SecurityServerTools tools = new SecurityServerTools();
+            tools.ConnectToServer(SecurityServerStandIn.FreshSupervisor, Supervisor, "db");
+            IntPtr session = Marshal.GetIUnknownForObject(tools.m_pSecurity);
+            SecurityDatabase db = CsConfig();
+            db.Models.Clear();
+            string file = Write(db);
+            Assert.Equal((int)INTEROP_RETURN_VALUES.S_OK, mgr.ReadCSConfig(file, FilePassword));
+
+            // A model missing from an earlier file is imported from the next; a user without a password is left out.
+            db = CsConfig();
+            db.UserPasswords.RemoveAt(1);
+            Write(db);
+            Assert.Equal((int)INTEROP_RETURN_VALUES.S_OK, mgr.ReadCSConfig(file, FilePassword));
+            Assert.Equal((int)INTEROP_RETURN_VALUES.S_OK, mgr.ProvideToSecurityServer(session, SecurityServerStandIn.FreshPassword));
+            string text = tools.ShowInformationFromDatabase("");
+            Assert.Contains("Security Product: ControlExpert", text);
+            Assert.Contains("User: Admin", text);
+            Assert.DoesNotContain("User: Operator1", text);
+            Assert.Contains("Security Policy: 41", text);
+
+            // A rejected file is not provided.
+            db.UserRoles.RemoveAt(0);
+            Write(db);
+            Assert.Equal((int)INTEROP_RETURN_VALUES.E_NO_SUPERVISOR_IN_FILE, mgr.ReadCSConfig(file, FilePassword));
+            Assert.Equal((int)INTEROP_RETURN_VALUES.S_FALSE, mgr.ProvideToSecurityServer(session, SecurityServerStandIn.FreshPassword));
+
+            // A policy that fails is reported although the last one is added.
+            db = CsConfig();
+            db.SecurityPolicies.Add(db.SecurityPolicies[0]);
+            db.SecurityPolicies.Add(new SecurityPolicy { Key = 42, CategoryId = 1, Value = "1", Description = "Other" });
+            Write(db);
+            Assert.Equal((int)INTEROP_RETURN_VALUES.S_OK, mgr.ReadCSConfig(file, FilePassword));
+            Assert.NotEqual((int)INTEROP_RETURN_VALUES.S_OK, mgr.ProvideToSecurityServer(session, SecurityServerStandIn.FreshPassword));
+            tools.DisconnectToServer(Supervisor, false);
+            File.Delete(file);
         }
 
         [Fact]

@@ -126,7 +126,7 @@ namespace SecurityServices.SecurityHelper
 
         #region security server		
         /// <summary>
-        /// Releases in dependency order: the certificate, then the collection, then the session
+        /// Releases in dependency order: the certificate, then the collections, then the session
         /// (closed before release), and finally the server. The saved security mode is restored
         /// before the server is released. Each stage swallows its own errors so teardown always
         /// reaches the server. Safe to call repeatedly because every field is nulled.
@@ -144,6 +144,11 @@ namespace SecurityServices.SecurityHelper
                 {
                     ComRelease.Release(m_pISecCertificates);
                     m_pISecCertificates = null;
+                }
+                if (m_pISecuritySecurityPolicies != null)
+                {
+                    ComRelease.Release(m_pISecuritySecurityPolicies);
+                    m_pISecuritySecurityPolicies = null;
                 }
                 if (m_pISecurity != null)
                 {

@@ -201,8 +201,8 @@ namespace SecurityServices.Tools
             bool bWriteXml = sFilename.Length > 0;
             if (m_pSecurity != null)
             {
-                // Values are placed into the XML with string.Format and no escaping. A name or
-                // description holding a quote, '<' or '&' makes the file malformed.
+                // Values are placed into the XML with string.Format, each text escaped so that a
+                // quote, '<' or '&' in a name or description keeps the file well formed.
                 string sXml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<Databases>";
 
                 // --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- --- ---
@@ -217,7 +217,7 @@ namespace SecurityServices.Tools
                     foreach (UnitySecurityServer.ISecurityUser p_pSecUser in p_pSecUsers)
                     {
                         sText += string.Format("\t   User: {0} // Max mode: {1}\n", p_pSecUser.Name, p_pSecUser.MaxSecurityMode);
-                        sXml += string.Format(@"<User Username=""{0}"" MaxMode=""{1}"">", p_pSecUser.Name, p_pSecUser.MaxSecurityMode);
+                        sXml += string.Format(@"<User Username=""{0}"" MaxMode=""{1}"">", SecurityElement.Escape(p_pSecUser.Name), p_pSecUser.MaxSecurityMode);
 
                         object obj1 = null;
                         object obj2 = null;
@@ -243,14 +243,14 @@ namespace SecurityServices.Tools
                         foreach (KeyValuePair<string, List<string>> kpProducts in lProductProfiles)
                         {
                             string sProfileName = p_pSecUser.GetProfileName(kpProducts.Key);
-                            sXml += string.Format(@"<Product Name=""{0}"" Profiles=""{1}"">", kpProducts.Key, sProfileName);
+                            sXml += string.Format(@"<Product Name=""{0}"" Profiles=""{1}"">", SecurityElement.Escape(kpProducts.Key), SecurityElement.Escape(sProfileName));
                             foreach (string sProfiles in kpProducts.Value)
                             {
                                 // A profile entry may hold several names separated by commas. For
                                 // example "Operate,Adjust" gives two Profile elements.
                                 string[] aSplitProfiles = sProfiles.Split(',');
                                 foreach (string sProfile in aSplitProfiles)
-                                    sXml += string.Format(@"<Profile Name=""{0}""/>", sProfile);
+                                    sXml += string.Format(@"<Profile Name=""{0}""/>", SecurityElement.Escape(sProfile));
                             }
                             sXml += "</Product>";
                         }
@@ -279,7 +279,7 @@ namespace SecurityServices.Tools
                     foreach (UnitySecurityServer.ISecurityProduct p_pSecProduct in p_pSecProducts)
                     {
                         sText += string.Format("\t   Security Product: {0}\n", p_pSecProduct.Name);
-                        sXml += string.Format(@"<Product Name=""{0}"">", p_pSecProduct.Name);
+                        sXml += string.Format(@"<Product Name=""{0}"">", SecurityElement.Escape(p_pSecProduct.Name));
 
                         sText += string.Format("\t\t   -> Profile for the product {0}:\n", p_pSecProduct.Name);
 
@@ -318,7 +318,7 @@ namespace SecurityServices.Tools
                             sText += string.Format("\t\t\t   * User Function: {0} // Description: {1} // State: {2}\n", aName[i], aDescription[i], aState[i]);
                             if (bWriteXml)
                                 sXml += string.Format(@"<AccessRight Name=""{0}"" Description=""{1}"" DefaultSate=""{2}"" DefaultAudit=""{3}"" DefaultConfirm=""{4}""/>",
-                                    aName[i], aDescription[i], aState[i], aAudit[i], aConfirm[i]);
+                                    SecurityElement.Escape(aName[i]), SecurityElement.Escape(aDescription[i]), aState[i], aAudit[i], aConfirm[i]);
                         }
                         sXml += "</ProductAccessRight>";
 
@@ -332,7 +332,7 @@ namespace SecurityServices.Tools
                                 // The profile is fetched by name through the product indexer with
                                 // second argument 0.
                                 p_pProfile = p_pSecProduct[aProfileName[iProfile], 0];
-                                sXml += string.Format(@"<Profile Name=""{0}"">", p_pProfile.Name);
+                                sXml += string.Format(@"<Profile Name=""{0}"">", SecurityElement.Escape(p_pProfile.Name));
                                 object obj_Pusf = null;
                                 // The profile's own rights list uses the same five-array layout as
                                 // the product model's list.
@@ -346,7 +346,7 @@ namespace SecurityServices.Tools
                                 for (int i = 0; i < aPName.Length; i++)
                                 {
                                     sXml += string.Format(@"<AccessRight Name=""{0}"" Description=""{1}"" State=""{2}"" Audit=""{3}"" Confirm=""{4}""/>",
-                                        aPName[i], aPDescription[i], aPState[i], aPAudit[i], aPConfirm[i]);
+                                        SecurityElement.Escape(aPName[i]), SecurityElement.Escape(aPDescription[i]), aPState[i], aPAudit[i], aPConfirm[i]);
                                 }
                                 sXml += "</Profile>";
                             }
@@ -378,7 +378,7 @@ namespace SecurityServices.Tools
                     foreach (UnitySecurityServer.ISecuritySecurityPolicy p_pPolicy in p_aPolicies)
                     {
                         sText += string.Format("\t   Security Policy: {0} -- {1}: {2}\n", p_pPolicy.Key, p_pPolicy.Description, p_pPolicy.Value);
-                        string sPolicyXml = string.Format(@"<SecurityPolicy Key=""{0}"" Description=""{1}"" Value=""{2}""/>", p_pPolicy.Key, p_pPolicy.Description, p_pPolicy.Value);
+                        string sPolicyXml = string.Format(@"<SecurityPolicy Key=""{0}"" Description=""{1}"" Value=""{2}""/>", p_pPolicy.Key, SecurityElement.Escape(p_pPolicy.Description), SecurityElement.Escape(p_pPolicy.Value));
                         if (lPolicies.ContainsKey(p_pPolicy.CatId))
                             lPolicies[p_pPolicy.CatId].Add(sPolicyXml);
                         else
@@ -425,7 +425,8 @@ namespace SecurityServices.Tools
                                 @"<DistinguishedName>{4}</DistinguishedName>" +
                                 @"<Thumbprint>{5}</Thumbprint>" +
                                 @"<ModificationDate>{6}</ModificationDate>" +
-                                "</Certificate>", p_pCertificate.Id, p_pCertificate.Name, p_pCertificate.CertType, p_pCertificate.Description, p_pCertificate.DistinguishedName, p_pCertificate.Thumbprint, p_pCertificate.ModificationDate);
+                                "</Certificate>", p_pCertificate.Id, SecurityElement.Escape(p_pCertificate.Name), p_pCertificate.CertType, SecurityElement.Escape(p_pCertificate.Description),
+                                SecurityElement.Escape(p_pCertificate.DistinguishedName), SecurityElement.Escape(p_pCertificate.Thumbprint), SecurityElement.Escape(p_pCertificate.ModificationDate));
                         }
                         ComRelease.Release(p_pCertificate);
                     }
