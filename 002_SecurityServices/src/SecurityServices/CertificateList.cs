@@ -253,8 +253,8 @@ namespace SecurityServices
                     m_CertList.Add(new Certificate(certObj));
                 }
 
-                // On success the error fields are not reset, so GetLastError still reports the
-                // outcome of an earlier call.
+                m_enError = CertMngtErrorType.NoError;
+                m_strErrorMsg = "No Error";
                 retVal = true;
             }
             catch (CertMngtException cmEx)
@@ -294,31 +294,30 @@ namespace SecurityServices
                 if (File.Exists(strZipFilePath))
                     File.Delete(strZipFilePath);
                 
-                // The archive is only disposed on the success path. An exception in the loop
-                // leaves it open and leaves a partial file on disk.
-                ZipArchive zip = ZipFile.Open(strZipFilePath, ZipArchiveMode.Create);
-
-                foreach (Certificate cert in m_CertList)
+                // The archive is closed on every way out; an exception in the loop leaves the
+                // entries written so far.
+                using (ZipArchive zip = ZipFile.Open(strZipFilePath, ZipArchiveMode.Create))
                 {
-                    if (!cert.IsCertificateAttached())
-                        throw new CertMngtException(CertMngtErrorType.NotAttached, "No certificate attached (cert. obj. == NULL)");
-
-                    // Each entry is named after the subject common name. Two certificates with the
-                    // same CN produce two entries with the same name, and an import reads both.
-                    ZipArchiveEntry zipEntry = zip.CreateEntry(cert.GetSubjectCommonName() + ".cer", CompressionLevel.Optimal);
-
-                    using (Stream entryStream = zipEntry.Open())
+                    foreach (Certificate cert in m_CertList)
                     {
-                        using (BinaryWriter bw = new BinaryWriter(entryStream))
+                        if (!cert.IsCertificateAttached())
+                            throw new CertMngtException(CertMngtErrorType.NotAttached, "No certificate attached (cert. obj. == NULL)");
+
+                        // Each entry is named after the subject common name. Two certificates with the
+                        // same CN produce two entries with the same name, and an import reads both.
+                        ZipArchiveEntry zipEntry = zip.CreateEntry(cert.GetSubjectCommonName() + ".cer", CompressionLevel.Optimal);
+
+                        using (Stream entryStream = zipEntry.Open())
                         {
-                            // Exports only the public certificate (DER), never the private key, so
-                            // imported certificates carry no key.
-                            bw.Write(cert.X509CertObj.Export(X509ContentType.Cert));
+                            using (BinaryWriter bw = new BinaryWriter(entryStream))
+                            {
+                                // Exports only the public certificate (DER), never the private key, so
+                                // imported certificates carry no key.
+                                bw.Write(cert.X509CertObj.Export(X509ContentType.Cert));
+                            }
                         }
                     }
                 }
-
-                zip.Dispose();
 
                 m_enError = CertMngtErrorType.NoError;
                 m_strErrorMsg = "No Error";

@@ -230,7 +230,7 @@ namespace SecurityServices
         /// <param name="stSanElem">returned SAN element</param>
         public void GetSubjectAlternativeNameByInd(int iInd, out SanElement stSanElem)
         {
-            Log4NetHelper.LogHelper.Error(m_Logger, "SubjectAltNameList->Begin GetSubjectAlternativeNameByInd");
+            Log4NetHelper.LogHelper.Debug(m_Logger, "SubjectAltNameList->Begin GetSubjectAlternativeNameByInd");
 			// The out parameter is set to a default element first, so it is assigned even when the
 			// index lookup throws.
 			stSanElem = new SanElement();
@@ -257,7 +257,7 @@ namespace SecurityServices
 				Log4NetHelper.LogHelper.Error(m_Logger, "Certificate::GetSubjectAlternativeNameByInd() : " + m_strErrorMsg);
 				throw;
 			}
-            Log4NetHelper.LogHelper.Error(m_Logger, "SubjectAltNameList->End GetSubjectAlternativeNameByInd");
+            Log4NetHelper.LogHelper.Debug(m_Logger, "SubjectAltNameList->End GetSubjectAlternativeNameByInd");
         }
         #endregion
 
