@@ -121,6 +121,7 @@ namespace SecurityServices
             m_strPassword = new System.Security.SecureString();
             m_UserNetworkGroups = new List<string>();
             m_UserParticipationGroups = new List<string>();
+            m_RootBaseDNList = null;
 
             m_strBaseDN = strBaseDN;
 

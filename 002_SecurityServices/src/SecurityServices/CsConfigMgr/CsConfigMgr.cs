@@ -567,6 +567,10 @@ namespace SecurityServices.CsConfigMgr
                             }
                             ComRelease.Release(securityProduct);
                         }
+                        else if (null != securityProduct)
+                        {
+                            ComRelease.Release(securityProduct);
+                        }
 
                         // The first model that fails stops the loop. The result then skips users,
                         // policies and certificates.

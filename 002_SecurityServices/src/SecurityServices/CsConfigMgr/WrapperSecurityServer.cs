@@ -237,7 +237,7 @@ namespace SecurityServices.CsConfigMgr
                         {
                             m_sLogAddedInDatabase += String.Format("\t\t   -> Security Policy: {0} // Description: {1}" + "\n", key, description);
                             retVal = INTEROP_RETURN_VALUES.S_OK;
-                            ComRelease.Release(pSecPols);
+                            ComRelease.Release(pSecPol);
                         }
                         else
                         {
@@ -245,6 +245,7 @@ namespace SecurityServices.CsConfigMgr
                             retVal = INTEROP_RETURN_VALUES.S_FALSE;
                         }
                     }
+                    ComRelease.Release(pSecPols);
                 }
             }
             catch (Exception e)
@@ -310,7 +311,10 @@ namespace SecurityServices.CsConfigMgr
                         }
 
                     }
+                    if (profile != null) ComRelease.Release(profile);
                 }
+                ComRelease.Release(product);
+                ComRelease.Release(products);
             }
             catch (Exception e)
             {
@@ -424,9 +428,10 @@ namespace SecurityServices.CsConfigMgr
         internal INTEROP_RETURN_VALUES AddCertificateInDatabase(int id, String name, int certType, String distinguishedName, String description, byte[] data, DateTime? modificationDate, ref List<Tuple<X509Certificate2, int>> whitelist)
         {
             INTEROP_RETURN_VALUES retVal = INTEROP_RETURN_VALUES.S_FALSE;
+            UnitySecurityServer.ISecurityCertificates certs = null;
             try
             {
-                UnitySecurityServer.ISecurityCertificates certs = (m_pSecurity.GetCertificatesInterface());
+                certs = (m_pSecurity.GetCertificatesInterface());
                 if (certs != null)
                 {
                     // An id that already exists is skipped: the whitelist is not touched and
@@ -456,13 +461,19 @@ namespace SecurityServices.CsConfigMgr
                         }
 
                     }
-                    ComRelease.Release(certs);
                 }
             }
             catch (Exception e)
             {
                 LogHelper.Error(log, string.Format("** Error: {0}\n\t\t-> Certificate Id: {1} - Name: {2} - Distinguished Name: {3} - description: {4} - Date of last modification: {5}", e.Message, id, name, distinguishedName, description, modificationDate)); 
                 retVal = INTEROP_RETURN_VALUES.E_ERROR;
+            }
+            finally
+            {
+                if (certs != null)
+                {
+                    ComRelease.Release(certs);
+                }
             }
             return retVal;
         }

@@ -141,6 +141,7 @@ namespace SecurityServices.Tools
                         // reference.
                         m_pUser.VerifyPassword((new NetworkCredential(string.Empty, sSupervisorPssword)).Password);
                         m_pSecurity.Save();
+                        ComRelease.Release(m_pUser);
                     }
                     m_pSecurity.Close();
                     ComRelease.Release(m_pSecurity);
@@ -349,6 +350,7 @@ namespace SecurityServices.Tools
                                         SecurityElement.Escape(aPName[i]), SecurityElement.Escape(aPDescription[i]), aPState[i], aPAudit[i], aPConfirm[i]);
                                 }
                                 sXml += "</Profile>";
+                                ComRelease.Release(p_pProfile);
                             }
                             sXml += "</Profiles>";
                         }
