@@ -565,9 +565,8 @@ namespace SecurityServices.CsConfigMgr
                                 }
 
                             }
-                            ComRelease.Release(securityProduct);
                         }
-                        else if (null != securityProduct)
+                        if (null != securityProduct)
                         {
                             ComRelease.Release(securityProduct);
                         }
